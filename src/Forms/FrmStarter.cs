@@ -13,7 +13,7 @@ using System.Management;
 using System.Diagnostics;
 using JalvaTor.Framework.model;
 using Microsoft.Win32;
-using JalvaTor.Framework.util.xml.PojoClasses;
+using static JalvaTor.Framework.util.xml.PojoClasses;
 using JalvaTor.Brivaria_certificate.util.xml;
 using JalvaTor.Framework.security;
 using JalvaTor.Brivaria_certificate.Forms.messages;

@@ -9,6 +9,7 @@ using JalvaTor.Framework.util;
 using JalvaTor.Framework.util.enumeration;
 using JalvaTor.Brivaria_certificate.models;
 using System.Collections;
+using Expression = JalvaTor.Framework.util.Expression;
 
 namespace JalvaTor.Brivaria_certificate.manager
 {

@@ -10,7 +10,7 @@ using JalvaTor.Framework.model;
 using JalvaTor.Framework.util;
 using JalvaTor.Framework.util.hibernate;
 using JalvaTor.Framework.util.logging;
-using JalvaTor.Framework.util.xml.PojoClasses;
+using static JalvaTor.Framework.util.xml.PojoClasses;
 using JalvaTor.Brivaria_certificate.models;
 using JalvaTor.Brivaria_certificate.util.xml;
 

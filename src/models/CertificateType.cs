@@ -1,0 +1,10 @@
+namespace JalvaTor.Brivaria_certificate.models
+{
+    /// <summary>
+    /// Form of the certificate.
+    /// </summary>
+    public enum CertificateType
+    {
+        GOST
+    }
+}
