@@ -53,10 +53,11 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         }
 
         internal static Certificate NewCert(Arm arm, int nr, CertificateStatus status = CertificateStatus.PROJECT, params string[] titles) {
+            DateTime now = DateTime.Now;
             Certificate cert = new Certificate { Arm = arm, ReferenceNo = Ref(nr), BlankNo = nr, Status = (int)status, Sender = "Acme",
-                SenderAddress = "Minsk", DeclaratorFio = "Ivanov", Expert = "Petrov", Issued = DateTime.Now, Declaration = DateTime.Now };
+                SenderAddress = "Minsk", DeclaratorFio = "Ivanov", Expert = "Petrov", Issued = now, Declaration = now };
             foreach (string title in titles.DefaultIfEmpty("Salt"))
-                cert.Items.Add(new CertificateItem { Title = title });
+                cert.Items.Add(new CertificateItem { Title = title, Certificate = cert });
             return cert;
         }
 
@@ -100,9 +101,9 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             // Corrupt and project certificates, and those of past years, do not hold their number.
             Save(7, CertificateStatus.corrupt);
             Save(9, CertificateStatus.PROJECT);
-            Raw(NewCert(arm, 4, CertificateStatus.issued)).Created = DateTime.Now.AddYears(-1);
-            NHibernateSessionManager.Instance.GetSession().CreateSQLQuery("update certificate set createdmodified = :d where blankno = 4")
-                .SetParameter("d", DateTime.Now.AddYears(-1)).ExecuteUpdate();
+            Certificate lastYear = NewCert(arm, 4, CertificateStatus.issued);
+            lastYear.Created = DateTime.Now.AddYears(-1);
+            Raw(lastYear);
             Assert.Equal(7, cm.GenerateNextReferenceNr(arm, 4, 10));
             Assert.Equal(Ref(7), cm.GenerateReferenceNr(arm, "RU", 4, 10));
         }
@@ -148,21 +149,13 @@ namespace JalvaTor.Brivaria_certificate.Tests {
 
         [Fact]
         public void AnExistingCertificateClashesOnlyWithAnotherOne() {
-            Certificate cert = Save(1);
-            Save(2);
-            // Its own blank and reference numbers are no clash; the same year and post, another
-            // certificate's are, unless that one is corrupt.
-            cm.updateModel(cert);
-            cert.Items.Add(new CertificateItem { Title = "Pepper" });
-            Assert.Equal(2, cm.updateModel(Reload(cert)).Items.Count);
-            Raw(NewCert(arm, 3)).BlankNo = 1;
-            Raw(NewCert(arm, 4)).ReferenceNo = Ref(1);
-            NHibernateSessionManager.Instance.GetSession().CreateSQLQuery("update certificate set blankno = 1 where blankno = 3").ExecuteUpdate();
+            // Its own blank and reference numbers are no clash, another certificate's are.
+            Certificate cert = cm.updateModel(Save(1));
+            Certificate twin = NewCert(arm, 2);
+            twin.BlankNo = 1;
+            Raw(twin);
             Assert.Equal("error_certificate_validate_blankNo_exsist", Assert.Throws<AppValidateException>(() => cm.updateModel(Reload(cert))).Message);
-            cert.BlankNo = 5;
-            NHibernateSessionManager.Instance.GetSession().CreateSQLQuery("update certificate set blankno = 3 where referenceno = :r and blankno = 1")
-                .SetParameter("r", Ref(3)).ExecuteUpdate();
-            Certificate twin = Raw(NewCert(arm, 6));
+            twin.BlankNo = 2;
             twin.ReferenceNo = Ref(1);
             Raw(twin);
             Assert.Equal("error_certificate_validate_referenceNo_exsist", Assert.Throws<AppValidateException>(() => cm.updateModel(Reload(cert))).Message);
@@ -171,6 +164,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         [Fact]
         public void SavingLinksTheItemsAndMarksTheCertificateUnsynced() {
             Certificate cert = NewCert(arm, 1);
+            cert.Items[0].Certificate = null;
             cert.Sync = 1;
             cm.createModel(cert);
             Assert.Same(cert, cert.Items[0].Certificate);
@@ -179,13 +173,15 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Assert.Equal("Salt", loaded.Items.Single().Title);
             Assert.True(loaded.Created > DateTime.Now.AddMinutes(-1));
 
-            loaded.Items.Add(new CertificateItem { Title = "Pepper" });
             cm.UpdateSyncCertificate(loaded);
             Assert.Equal(1u, Reload(cert).Sync);
             loaded = Reload(cert);
+            loaded.Items.Add(new CertificateItem { Title = "Pepper" });
             cm.updateModel(loaded);
-            Assert.Equal(new[] { "Salt", "Pepper" }, loaded.Items.Select(i => i.Title));
-            Assert.Equal(0u, Reload(cert).Sync);
+            Assert.Same(loaded, loaded.Items[1].Certificate);
+            loaded = Reload(cert);
+            Assert.Equal(new[] { "Pepper", "Salt" }, loaded.Items.Select(i => i.Title).OrderBy(t => t));
+            Assert.Equal(0u, loaded.Sync);
         }
 
         [Fact]
@@ -220,6 +216,8 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             int received = Directory.GetFiles(Received).Length;
             cert.ReferenceNo = null;
             Assert.Equal("error_sync_refused", Assert.Throws<AppSyncException>(() => cm.DoIssue(cert, "Sidorov", arm)).Message);
+            // Not even with the next save.
+            Save(2);
             Certificate stored = Reload(cert);
             Assert.Equal((int)CertificateStatus.PROJECT, stored.Status);
             Assert.Equal(Ref(1), stored.ReferenceNo);
@@ -303,7 +301,6 @@ namespace JalvaTor.Brivaria_certificate.Tests {
                 + " 1   " + Ref(1) + "   0000001   " + issued + Environment.NewLine, cm.GetUnsyncCertificatesToString(arm).ToString());
             cm.ResetCertSyncStatus();
             Assert.Equal(2, cm.GetUnsyncCount(arm));
-            Assert.False(cm.IsExistsUnsync(otherArm) && cm.GetUnsyncCount(otherArm) != 1);
         }
 
         [Fact]

@@ -860,7 +860,7 @@ namespace JalvaTor.Brivaria_certificate.manager {
         public IList<Object[]> GetCertificatesStatusCount(Arm arm) {
             IQuery query = SessionManager
                         .GetSession()
-                        .CreateSQLQuery("select c.status, count(c.id) from certificate c where c.arm=:armId group by c.status");
+                        .CreateSQLQuery("select c.status, count(c.id) from certificate c where c.arm=:armId group by c.status").AddScalar("status", NHibernateUtil.Int32).AddScalar("count", NHibernateUtil.Int32);
             return query.SetParameter<int>("armId", arm.Id).List<Object[]>();
         }
 
@@ -898,7 +898,7 @@ namespace JalvaTor.Brivaria_certificate.manager {
         /// </summary>
         public int? GetUnsyncCount(Arm arm) {
             IQuery queryResetSyncStatus = SessionManager.GetSession().CreateSQLQuery("select count(*) from certificate as c where c.sync=0 and c.arm = ? and c.status <> 12")
-               .SetParameter<int>(0, arm.Id);
+               .AddScalar("count", NHibernateUtil.Int32).SetParameter<int>(0, arm.Id);
             var count = queryResetSyncStatus.UniqueResult<int?>();
             return count;
         }

@@ -74,6 +74,9 @@ namespace JalvaTor.Brivaria_certificate.manager {
                     changeId = Encoding.UTF8.GetString(client.UploadData(officeUrl + "certificates", stream.ToArray()));
                 }
             } catch (WebException ex) {
+                // The callers have already changed the certificates in the shared session; closing
+                // it keeps a later commit from saving what the office did not accept.
+                NHibernateSessionManager.Instance.CloseSession();
                 throw new AppSyncException(ex.Status == WebExceptionStatus.ProtocolError ? "error_sync_refused" : "error_sync_connection", ex);
             }
             new ArmSyncInfoManager().createModel(new ArmSyncInfo() { Arm = arm, LastChangeId = Int32.Parse(changeId), SyncDate = DateTime.Now });
