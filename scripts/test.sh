@@ -12,7 +12,8 @@ PIDS=
 trap 'kill $PIDS 2>/dev/null || true' EXIT
 # central office
 mono stubs/central-office/bin/Debug/net48/CentralOffice.exe src/app.config stubs/central-office & PIDS="$PIDS $!"
-# SIM: (to be added)
+# SIM
+mono stubs/sim/bin/Debug/net48/Sim.exe src/app.config stubs/sim & PIDS="$PIDS $!"
 
 xvfb-run -a mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
     tests/bin/Debug/net48/Brivaria_certificate.Tests.dll

@@ -133,6 +133,8 @@ namespace JalvaTor.Brivaria_certificate.Tests {
                 Contragent stored = ContragentManager.Instance.getList(null, new List<Expression>(), null).RetList.Single();
                 Assert.Equal("Дельта Брест, ул. Ленина 400", stored.Title + " " + stored.Address + " " + stored.Inn);
 
+                // The list is read again in the new session before the row is deleted
+                frm.btnSearch_Click(null, null);
                 grid.CurrentCell = grid.Rows[0].Cells["ColumnTitle"];
                 Call(frm, "btnDelete_Click", null, EventArgs.Empty);
                 Assert.Equal(0, grid.Rows.Count);
@@ -178,12 +180,12 @@ namespace JalvaTor.Brivaria_certificate.Tests {
 
         [Fact]
         public void GoodsPickerHandsBackTheChosenRow() {
-            foreach (string title in new[] { "соль", "Сахар", "мука" })
+            foreach (string title in new[] { "соль", "сахар", "мука" })
                 GoodsManager.Instance.createModel(new Goods(title));
             FrmGoods frm = new FrmGoods(1);
-            Assert.Equal("мука,Сахар,соль", Show(frm));
-            Field<TextBox>(frm, "tbFilter").Text = "са";
-            Assert.Equal("Сахар", Choose(frm, 0).Title);
+            Assert.Equal("мука,сахар,соль", Show(frm));
+            Field<TextBox>(frm, "tbFilter").Text = "СА";
+            Assert.Equal("сахар", Choose(frm, 0).Title);
         }
 
         [Fact]

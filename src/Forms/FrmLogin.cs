@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using JalvaTor.Brivaria_certificate.Forms.certificate;
 using JalvaTor.Framework.manager;
 using JalvaTor.Framework.model;
 using JalvaTor.Framework.service;
@@ -66,7 +67,8 @@ namespace JalvaTor.Brivaria_certificate.Forms
             }
             GlobalContextService.SetCurrentUser(user);
 
-            // MAIN WINDOW: FrmCertificates opens here (a later issue); closing it ends the program.
+            // The main window stays open after this dialog closes; closing it ends the program.
+            new FrmCertificates().Show();
 
             this.DialogResult = DialogResult.OK;
         }
