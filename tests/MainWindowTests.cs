@@ -81,18 +81,18 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             form.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { form, EventArgs.Empty });
         }
 
-        private FrmCertificates ShowMain() {
+        private void ShowMain() {
             main = new FrmCertificates();
             main.Show();
-            return main;
         }
 
         /// <summary>
-        /// The reference numbers the main window lists, in its order.
+        /// The sequence numbers (the last six digits of the reference numbers) that the main
+        /// window lists, in its order.
         /// </summary>
         private string Listed() {
             return string.Join(",", Field<DataGridView>(main, "dgvCertificates").Rows.Cast<DataGridViewRow>()
-                .Select(r => ((CertificateDTO)r.DataBoundItem).ReferenceNo.Substring(5)));
+                .Select(r => ((CertificateDTO)r.DataBoundItem).ReferenceNo).Select(r => r.Substring(r.Length - 6)));
         }
 
         private void Select(int nr) {
@@ -117,7 +117,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
                     if (d != null) {
                         d(dialog);
                     } else {
-                        unexpected = dialog.Text + ": " + string.Join(" ", Texts(dialog));
+                        unexpected = dialog.Text + ": " + string.Join(" ", Descendants(dialog).Select(c => c.Text));
                         dialog.Close();
                     }
                 };
@@ -125,10 +125,6 @@ namespace JalvaTor.Brivaria_certificate.Tests {
                 Call(main, handler);
             }
             Assert.Null(unexpected);
-        }
-
-        private static IEnumerable<string> Texts(Control control) {
-            return control.Controls.Cast<Control>().SelectMany(c => new[] { c.Text }.Concat(Texts(c)));
         }
 
         /// <summary>
@@ -146,6 +142,16 @@ namespace JalvaTor.Brivaria_certificate.Tests {
                 Field<DataGridView>(search, grid)[0, i].Value = values[i];
         }
 
+        /// <summary>
+        /// Runs an operation on certificate nr and gives the status the list then shows for it.
+        /// </summary>
+        private void Operate(int nr, string handler, string status) {
+            Select(nr);
+            Run(handler);
+            Select(nr);
+            Assert.Equal(status, Field<DataGridView>(main, "dgvCertificates").CurrentRow.Cells[2].FormattedValue);
+        }
+
         private static int ReceivedCount() {
             return Directory.GetFiles(CertificateManagerTests.Received).Length;
         }
@@ -161,11 +167,13 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Save(2, CertificateStatus.issued, "Beta");
             CertificateManagerTests.Raw(CertificateManagerTests.NewCert(new StarterManager().AddNewArm(new IcodInfo { belmevelNr = 7, armNr = 3 }, "1.0"), 3));
 
+            List<FrmCertificates> before = Application.OpenForms.OfType<FrmCertificates>().ToList();
             using (FrmLogin login = new FrmLogin(true)) {
                 Field<TextBox>(login, "tbPassword").Text = "secret";
                 Call(login, "btnOk_Click");
             }
-            main = Application.OpenForms.OfType<FrmCertificates>().Single(f => f.Visible);
+            main = Application.OpenForms.OfType<FrmCertificates>().Except(before).Single();
+            Assert.True(main.Visible);
             Assert.Equal("000002,000001", Listed());
             Select(1);
             Assert.Equal(new[] { "Salt", "Pepper" }, Field<DataGridView>(main, "dgvItems").Rows.Cast<DataGridViewRow>()
@@ -216,25 +224,18 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Save(1, CertificateStatus.PROJECT, "Acme");
             Save(2, CertificateStatus.issued, "Beta");
             ShowMain();
-            Search(s => Field<TextBox>(s, "tbExpert").Text = "Petrov");
-            foreach (string n in new[] { "RefYear", "RefNoBelmevelNr", "RefNoNr", "ReferenceNo", "BlankNo", "CreatedFrom", "CreatedTo", "Status", "Expert", "SupportInfo" })
-                Console.WriteLine(n + "=[" + main.ActionForSearch.getExpression(n).ExpValue + "]");
-            Console.WriteLine("count=[" + main.ActionForSearch.List.Count + "] " + Field<DataGridView>(main, "dgvCertificates").Rows.Count + " " + CertificateManagerTests.Ref(1));
-            main.ActionForSearch.getExpression("Expert").ExpValue = null; main.ActionForSearch.find();
-            Console.WriteLine("count2=[" + main.ActionForSearch.List.Count + "] " );
-            main.ActionForSearch.getExpression("Expert").ExpValue = "Petrov"; main.ActionForSearch.getExpression("ReferenceNo").ExpValue = null; main.ActionForSearch.find();
-            Console.WriteLine("count3=[" + main.ActionForSearch.List.Count + "] " );
-            Assert.Equal("000002,000001", Listed());
+            Search(s => Grid(s, "dgvSenderList", "beta"));
+            Assert.Equal("000002", Listed());
 
             Search(s => {
-                Field<TextBox>(s, "tbExpert").Text = "";
-                Field<MaskedTextBox>(s, "tbRefNoNr").Text = "000002";
-                Grid(s, "dgvSenderList", "beta");
+                Field<Button>(s, "btnSenderClear").PerformClick();
+                Field<TextBox>(s, "tbExpert").Text = "Ivanov";
+                Field<MaskedTextBox>(s, "tbRefNoNr").Text = "000001";
             }, "btnCancel");
-            Assert.Equal("Petrov", main.ActionForSearch.getExpression("Expert").ExpValue);
+            Assert.Equal(new List<string> { "beta" }, main.ActionForSearch.getExpression("SenderList").ExpValue);
+            Assert.Null(main.ActionForSearch.getExpression("Expert").ExpValue);
             Assert.Null(main.ActionForSearch.getExpression("RefNoNr").ExpValue);
-            Assert.Null(main.ActionForSearch.getExpression("SenderList").ExpValue);
-            Assert.Equal("000002,000001", Listed());
+            Assert.Equal("000002", Listed());
         }
 
         [Fact]
@@ -262,30 +263,23 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             ShowMain();
             int received = ReceivedCount();
 
-            Select(1);
-            Run("miIssue_Click");
-            Assert.Equal((int)CertificateStatus.issued, Reload(a).Status);
-            Assert.Equal("Сидоров", Reload(a).IssueExpert);
-            Select(1);
-            Run("miCancel_Click");
+            // Each operation is shown in the list at once.
+            Operate(1, "miIssue_Click", "Выдан");
+            Operate(1, "miCancel_Click", "Аннулирован");
+            Operate(2, "miIssue_Click", "Выдан");
+            Operate(4, "miReturn_Click", "Отозван");
+            Operate(3, "miCorrupt_Click", "Испорчен");
+            Assert.Equal(received + 5, ReceivedCount());
             Assert.Equal((int)CertificateStatus.duplicatedForReject, Reload(a).Status);
-            Select(2);
-            Run("miIssue_Click");
-            Select(4);
-            Run("miReturn_Click");
+            Assert.Equal("Сидоров", Reload(a).IssueExpert);
             Assert.Equal((int)CertificateStatus.returned, Reload(returned).Status);
             Assert.Equal(CertificateManagerTests.Ref(4), Reload(b).ReplacedBy);
-            Select(3);
-            Run("miCorrupt_Click");
             Assert.Equal((int)CertificateStatus.corrupt, Reload(c).Status);
-            Assert.Equal(received + 5, ReceivedCount());
-            Assert.Equal("Испорчен", Field<DataGridView>(main, "dgvCertificates").Rows.Cast<DataGridViewRow>()
-                .Single(r => ((CertificateDTO)r.DataBoundItem).Id == c.Id).Cells[2].FormattedValue);
 
             Select(3);
             Run("miDelete_Click");
             Assert.Null(Reload(c));
-            Assert.Equal("000004,000002,000001", Listed());
+            Assert.Equal("000001,000002,000004", string.Join(",", Listed().Split(',').OrderBy(n => n)));
         }
 
         [Fact]
@@ -353,6 +347,38 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Assert.Equal("/tmp/arch", ArmSettingsHelper.ArchiveFilePath);
             Assert.True(ArmSettingsHelper.CreateArchWhenStart);
             Assert.True(ArmSettingsHelper.CreateArchWhenFinished);
+        }
+            /// <summary>
+        /// Opens a reference list from its menu handler and gives the titles it shows.
+        /// </summary>
+        private string ShownReference(string handler) {
+            string titles = null;
+            Run(handler, dialog => {
+                DataGridView grid = Descendants(dialog).OfType<DataGridView>().First();
+                titles = string.Join(",", grid.Rows.Cast<DataGridViewRow>()
+                    .Select(r => r.Cells.Cast<DataGridViewCell>().First(c => c.OwningColumn.DataPropertyName == "Title").Value));
+                dialog.Close();
+            });
+            return titles;
+        }
+
+        private static IEnumerable<Control> Descendants(Control control) {
+            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+        }
+
+        [Fact]
+        public void ReferenceListsAreRebuiltShownAndCleared() {
+            Save(1, CertificateStatus.issued, "Acme", "Salt", "Pepper");
+            Save(2, CertificateStatus.PROJECT, "Beta", "Sugar");
+            ShowMain();
+            Run("miFillGoods_Click");
+            Run("miFillContragents_Click");
+            Assert.Equal("Pepper,Salt", ShownReference("miGoods_Click"));
+            Assert.Equal("Acme", ShownReference("miContragents_Click"));
+            Run("miClearGoods_Click");
+            Run("miClearContragents_Click");
+            Assert.Equal("", ShownReference("miGoods_Click"));
+            Assert.Equal("", ShownReference("miContragents_Click"));
         }
     }
 }

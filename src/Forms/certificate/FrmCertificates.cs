@@ -11,7 +11,6 @@ using JalvaTor.Framework.exception;
 using JalvaTor.Framework.manager;
 using JalvaTor.Framework.model;
 using JalvaTor.Framework.service;
-using JalvaTor.Framework.util;
 using JalvaTor.Framework.util.enumeration;
 
 namespace JalvaTor.Brivaria_certificate.Forms.certificate
@@ -280,22 +279,21 @@ namespace JalvaTor.Brivaria_certificate.Forms.certificate
 
             DataGridView grid = new DataGridView()
             {
-                Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false, RowHeadersVisible = false,
+                ReadOnly = true, AllowUserToAddRows = false, RowHeadersVisible = false,
                 AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill
             };
             grid.Columns.Add("Status", "Статус");
             grid.Columns.Add("Count", "Количество");
             foreach (object[] row in stat.StatList)
                 grid.Rows.Add(row[1], row[0]);
-            using (Form frm = NewDialog("Статистика", 360, 300, false))
+            using (Form frm = NewDialog("Статистика", 360, 300, grid, false))
             {
-                frm.Controls.Add(grid);
                 frm.Controls.Add(new Label()
                 {
                     Dock = DockStyle.Top, Height = 36, Text = stat.BelmevelInfo + ", рабочее место " + stat.Arm
                         + Environment.NewLine + "с " + stat.DateFrom + " по " + stat.DateTo
                 });
-                frm.ShowDialog();
+                frm.ShowDialog(this);
             }
         }
 
@@ -305,24 +303,25 @@ namespace JalvaTor.Brivaria_certificate.Forms.certificate
         /// </summary>
         private void miSettings_Click(object sender, EventArgs e)
         {
-            using (Form frm = NewDialog("Настройки рабочего места", 480, 330, true))
+            TableLayoutPanel fields = new TableLayoutPanel() { ColumnCount = 2, Padding = new Padding(6) };
+            using (Form frm = NewDialog("Настройки рабочего места", 480, 300, fields, true))
             {
-                TextBox belmevelInfo = AddField(frm, "BelmevelInfo", "Информация для сертификата",
+                TextBox belmevelInfo = AddField(fields, "BelmevelInfo", "Информация для сертификата",
                     new TextBox() { Multiline = true, Height = 48, Text = ArmSettingsHelper.BelmevelInfo });
-                TextBox expert = AddField(frm, "Expert", "Эксперт", new TextBox() { Text = ArmSettingsHelper.Expert });
-                NumericUpDown start = AddField(frm, "ReferenceNrStart", "Начальный номер сертификата",
+                TextBox expert = AddField(fields, "Expert", "Эксперт", new TextBox() { Text = ArmSettingsHelper.Expert });
+                NumericUpDown start = AddField(fields, "ReferenceNrStart", "Начальный номер сертификата",
                     new NumericUpDown() { Maximum = 999999, Value = ArmSettingsHelper.ReferenceNrStart });
-                NumericUpDown end = AddField(frm, "ReferenceNrEnd", "Конечный номер сертификата",
+                NumericUpDown end = AddField(fields, "ReferenceNrEnd", "Конечный номер сертификата",
                     new NumericUpDown() { Maximum = 999999, Value = ArmSettingsHelper.ReferenceNrEnd });
-                CheckBox referBlankNr = AddField(frm, "ReferBlankNr", "Привязка к номеру бланка",
+                CheckBox referBlankNr = AddField(fields, "ReferBlankNr", "Привязка к номеру бланка",
                     new CheckBox() { Checked = ArmSettingsHelper.ReferBlankNr });
-                TextBox archiveFilePath = AddField(frm, "ArchiveFilePath", "Путь к архиву",
+                TextBox archiveFilePath = AddField(fields, "ArchiveFilePath", "Путь к архиву",
                     new TextBox() { Text = ArmSettingsHelper.ArchiveFilePath });
-                CheckBox archWhenStart = AddField(frm, "CreateArchWhenStart", "Создавать архив при входе",
+                CheckBox archWhenStart = AddField(fields, "CreateArchWhenStart", "Создавать архив при входе",
                     new CheckBox() { Checked = ArmSettingsHelper.CreateArchWhenStart });
-                CheckBox archWhenFinished = AddField(frm, "CreateArchWhenFinished", "Создавать архив при выходе",
+                CheckBox archWhenFinished = AddField(fields, "CreateArchWhenFinished", "Создавать архив при выходе",
                     new CheckBox() { Checked = ArmSettingsHelper.CreateArchWhenFinished });
-                if (frm.ShowDialog() != DialogResult.OK) return;
+                if (frm.ShowDialog(this) != DialogResult.OK) return;
 
                 if (ArmSettingsHelper.ReferenceNrStart != (int)start.Value || ArmSettingsHelper.ReferenceNrEnd != (int)end.Value)
                     ArmSettingsHelper.RangeModifyYear = DateTime.Now.Year;
@@ -343,16 +342,17 @@ namespace JalvaTor.Brivaria_certificate.Forms.certificate
         }
 
         /// <summary>
-        /// A dialog with a two-column field table and a Close button, or OK and Cancel.
+        /// A dialog filled by its content, with a Close button, or OK and Cancel.
         /// </summary>
-        private static Form NewDialog(string text, int width, int height, bool okCancel)
+        private static Form NewDialog(string text, int width, int height, Control content, bool okCancel)
         {
             Form frm = new Form()
             {
                 Text = text, ClientSize = new System.Drawing.Size(width, height), StartPosition = FormStartPosition.CenterParent,
                 MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false
             };
-            frm.Controls.Add(new TableLayoutPanel() { Name = "tlpFields", Dock = DockStyle.Fill, ColumnCount = 2, Padding = new Padding(6) });
+            content.Dock = DockStyle.Fill;
+            frm.Controls.Add(content);
             FlowLayoutPanel buttons = new FlowLayoutPanel() { Dock = DockStyle.Bottom, Height = 36, FlowDirection = FlowDirection.RightToLeft };
             Button btnCancel = new Button() { Text = okCancel ? "Отмена" : "Закрыть", DialogResult = DialogResult.Cancel };
             buttons.Controls.Add(btnCancel);
@@ -367,9 +367,8 @@ namespace JalvaTor.Brivaria_certificate.Forms.certificate
             return frm;
         }
 
-        private static T AddField<T>(Form frm, string name, string label, T field) where T : Control
+        private static T AddField<T>(TableLayoutPanel fields, string name, string label, T field) where T : Control
         {
-            TableLayoutPanel fields = (TableLayoutPanel)frm.Controls["tlpFields"];
             fields.Controls.Add(new Label() { Text = label, AutoSize = true, Anchor = AnchorStyles.Left });
             field.Name = name;
             field.Anchor = AnchorStyles.Left | AnchorStyles.Right;

@@ -124,6 +124,8 @@ namespace JalvaTor.Brivaria_certificate.Forms.certificate
                 dtTo.Value = (DateTime)frm.ActionForSearch.getExpression("CreatedTo").ExpValue;
                 dtTo.Checked = true;
             }
+            cbFrom.Checked = dtFrom.Checked;
+            cbTo.Checked = dtTo.Checked;
 
             // 0 stands for "no status filter". InitSearch turns a selected 0 back into null.
             cbStatus.SelectedValue = ((int?)frm.ActionForSearch.getExpression("Status").ExpValue) == null ? 0 :

@@ -8,7 +8,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using Ascend.Windows.Forms;
 using JalvaTor.Brivaria_certificate.command;
 using JalvaTor.Brivaria_certificate.Forms.events;
 using JalvaTor.Brivaria_certificate.Forms.messages;
@@ -510,7 +509,7 @@ namespace JalvaTor.Brivaria_certificate.Forms.controls
         {
             try
             {
-                if (Clipboard.GetDataObject().GetDataPresent(DataFormats.Text))
+                if (Clipboard.ContainsText())
                 {
                     //Необходимо сохранить содержимое буфера обмена, так как оно будет изменено 
                     clipboard = (string)Clipboard.GetDataObject().GetData(DataFormats.Text);
@@ -946,7 +945,19 @@ namespace JalvaTor.Brivaria_certificate.Forms.controls
 
         private void mi_add_packageType_Click(object sender, EventArgs e)
         {
-
+            try
+            {
+                // Adds the trimmed package type as a new reference entry, reported as for goods.
+                new JalvaTor.Brivaria_certificate.action.CodEListAction().InsertNew(tbPackageType.Text.Trim());
+            }
+            catch (AppAddNewReferenceElement ex)
+            {
+                ErrorMessage.Show("message_warning", ex.Message);
+            }
+            catch (AppException ex)
+            {
+                ErrorMessage.ShowAndLog(ex.Message, ex);
+            }
         }
 
         private void mi_add_good_Click(object sender, EventArgs e)
