@@ -6,6 +6,7 @@ using System.Linq;
 using JalvaTor.Brivaria_certificate.manager;
 using JalvaTor.Brivaria_certificate.models;
 using JalvaTor.Brivaria_certificate.util;
+using JalvaTor.Brivaria_certificate.util.xml;
 using JalvaTor.Framework.exception;
 using JalvaTor.Framework.manager;
 using JalvaTor.Framework.model;
@@ -55,7 +56,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         internal static Certificate NewCert(Arm arm, int nr, CertificateStatus status = CertificateStatus.PROJECT, params string[] titles) {
             DateTime now = DateTime.Now;
             Certificate cert = new Certificate { Arm = arm, ReferenceNo = Ref(nr), BlankNo = nr, Status = (int)status, Sender = "Acme",
-                SenderAddress = "Minsk", DeclaratorFio = "Ivanov", Expert = "Petrov", Issued = now, Declaration = now };
+                SenderAddress = "Minsk", DeclaratorFio = "Ivanov", Expert = "Petrov", Created = now, Issued = now, Declaration = now };
             foreach (string title in titles.DefaultIfEmpty("Salt"))
                 cert.Items.Add(new CertificateItem { Title = title, Certificate = cert });
             return cert;
@@ -69,6 +70,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         /// Saves as it stands, without the manager's rules, and starts a fresh session.
         /// </summary>
         internal static T Raw<T>(T model) {
+            NHibernateSessionManager.Instance.CloseSession();
             ISession session = NHibernateSessionManager.Instance.GetSession();
             using (ITransaction tx = session.BeginTransaction()) {
                 session.SaveOrUpdate(model);
@@ -232,8 +234,10 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Assert.Equal((int)CertificateStatus.finished, duplicate.Status);
             Assert.Equal(2, duplicate.Items.Count);
             Assert.Null(cm.GetDuplicateCertificate(-1));
+            // The numbers and dates as the editor gives them (two DateTime.Now reads may differ).
             duplicate.ReferenceNo = Ref(2);
             duplicate.BlankNo = 2;
+            duplicate.Declaration = duplicate.Issued;
             cm.CreateDuplicateCertificate(duplicate, arm);
             Assert.Equal(Ref(2), Reload(original).HasDuplicate);
             Assert.Equal(2, Reload(duplicate).Items.Count);
@@ -354,6 +358,18 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Assert.Equal(1, info.stat11);
             Assert.Equal(0, info.stat10);
             Assert.Contains("<arm lastKnownChange=\"0\" stat7=\"0\"", LastReceived());
+        }
+
+        [Fact]
+        public void ReferenceFilesNewerThanTheRecordedVersionAreApplied() {
+            XmlParser.Init();
+            Raw(new ArmFileVersion { Arm = arm, FileName = "ecod", Version = 0 });
+            Raw(new ArmFileVersion { Arm = arm, FileName = "fcod", Version = 1 });
+            new SynchronizationManager(arm).DoReceiveReferences();
+            ISession session = NHibernateSessionManager.Instance.GetSession();
+            Assert.Equal(new[] { "коробка", "мешок", "ящик" }, session.CreateQuery("select e.Title from Ecod e order by e.Code").List<string>());
+            Assert.Equal(1, ArmFileVersionManager.Instance.GetArmFileVersion(arm, "ecod").Version);
+            Assert.Equal(0L, session.CreateQuery("select count(f) from Fcod f").UniqueResult<long>());
         }
     }
 }

@@ -38,9 +38,13 @@ namespace JalvaTor.Framework.manager {
             return runInTransaction(s => s.Save(model), model);
         }
 
+        /// <summary>
+        /// The model is attached first and validated inside the transaction: the validation's
+        /// queries then see the model itself (not a second copy of its row, which would clash
+        /// with a detached model), and a failed validation is rolled back.
+        /// </summary>
         public virtual T updateModel(T model) {
-            validateModel(model, false);
-            return runInTransaction(s => s.Update(model), model);
+            return runInTransaction(s => { s.Update(model); validateModel(model, false); }, model);
         }
 
         public virtual T updateModelWithoutValidate(T model) {
@@ -52,8 +56,9 @@ namespace JalvaTor.Framework.manager {
         }
 
         /// <summary>
-        /// Runs one change in its own transaction; the commit flushes it. On failure it is rolled back and the session
-        /// closed, because NHibernate cannot go on with a session that failed to flush.
+        /// Runs one change in its own transaction; the commit flushes it. On failure it is rolled
+        /// back and the session closed, because NHibernate cannot go on with a session that
+        /// failed.
         /// </summary>
         private T runInTransaction(Action<ISession> change, T model) {
             try {
@@ -79,8 +84,8 @@ namespace JalvaTor.Framework.manager {
         }
 
         public T updateModelInTransaction(ISession session, T model) {
-            validateModel(model, false);
             session.Update(model);
+            validateModel(model, false);
             return model;
         }
 

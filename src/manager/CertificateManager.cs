@@ -352,7 +352,7 @@ namespace JalvaTor.Brivaria_certificate.manager {
             certificate.DuplicateFor = original.ReferenceNo;
             certificate.Status = (int)CertificateStatus.finished;
             certificate.Issued = DateTime.Now;
-            certificate.Declaration = DateTime.Now;
+            certificate.Declaration = certificate.Issued;
             return certificate;
         }
 

@@ -68,10 +68,11 @@ namespace JalvaTor.Brivaria_certificate.Forms.controls
         /// owner is assigned before SetMacroString because that method reads owner.Tag.
         /// </summary>
         public MacroString(JalvaTor.Brivaria_certificate.Forms.WysiwygEditor.Page owner, CertificateItem item, Certificate certificate)
-            : this(item, certificate)
+            : this()
         {
             this.owner = owner;
-            
+            // The bindings may format at once (Mono does), and FontFormat reads owner.Font.
+            SetupControls(item, certificate);
             SetMacroString();
         }
 
