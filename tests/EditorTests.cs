@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -7,6 +8,7 @@ using System.Windows.Forms;
 using JalvaTor.Brivaria_certificate.action;
 using JalvaTor.Brivaria_certificate.Forms;
 using JalvaTor.Brivaria_certificate.Forms.controls;
+using JalvaTor.Brivaria_certificate.Forms.reference;
 using JalvaTor.Brivaria_certificate.Forms.WysiwygEditor;
 using JalvaTor.Brivaria_certificate.manager;
 using JalvaTor.Brivaria_certificate.models;
@@ -18,13 +20,14 @@ using JalvaTor.Framework.service;
 using JalvaTor.Framework.settings;
 using Xunit;
 using static JalvaTor.Framework.util.xml.PojoClasses;
+using ErrorProvider = JalvaTor.Brivaria_certificate.Forms.controls.ErrorProvider;
 
 namespace JalvaTor.Brivaria_certificate.Tests {
 
     /// <summary>
     /// The certificate editor with its pages and rows, behind the key-file check: a registered
     /// workstation with its settings and a signed-in user, as the start-up leaves them. Text is
-    /// typed into the boxes and the menu items are run through their handlers.
+    /// typed into the boxes, and the buttons and menu items run through their handlers.
     /// </summary>
     [Collection("Db")]
     public class EditorTests : IDisposable {
@@ -61,20 +64,57 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             return (T)type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
         }
 
-        private static void Call(object form, string name) {
-            form.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { form, EventArgs.Empty });
-        }
-
-        private void Open(uint mode, Certificate cert) {
-            editor = new FrmWysiwygEditor(mode, cert) { currentAction = new CertificateListAction() };
-            editor.Show();
+        private static void Call(object target, string handler, object sender = null) {
+            target.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(target, new object[] { sender ?? target, EventArgs.Empty });
         }
 
         /// <summary>
-        /// Types text into a row's box, as leaving the box then writes it to the row's item.
+        /// Runs act and gives the texts of the modal dialogs it shows, closing each; drive, when
+        /// given, handles the first dialog instead.
         /// </summary>
-        private static void Type(MacroString row, string box, string text) {
-            TextBoxBase tb = Field<TextBoxBase>(row, box);
+        private static List<string> Dialogs(Action act, Action<Form> drive = null) {
+            List<string> shown = new List<string>();
+            using (Timer timer = new Timer { Interval = 50 }) {
+                timer.Tick += delegate {
+                    Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
+                    if (dialog == null)
+                        return;
+                    if (drive != null) {
+                        drive(dialog);
+                        drive = null;
+                        return;
+                    }
+                    shown.Add(string.Join(" ", Descendants(dialog).Select(c => c.Text)));
+                    dialog.Close();
+                };
+                timer.Start();
+                act();
+            }
+            return shown;
+        }
+
+        private static IEnumerable<Control> Descendants(Control control) {
+            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+        }
+
+        private void Open(Certificate cert) {
+            editor = new FrmWysiwygEditor(0, cert) { currentAction = new CertificateListAction() };
+            editor.Show();
+        }
+
+        private static Certificate WithGoods(params string[] titles) {
+            Certificate cert = new Certificate { Sender = "ООО «Ромашка»", SenderAddress = "Минск", DeclaratorFio = "Петров", Expert = "Сидоров" };
+            foreach (string title in titles)
+                cert.Items.Add(new CertificateItem { Title = title, Certificate = cert });
+            return cert;
+        }
+
+        /// <summary>
+        /// Types text into a box of a row (or of page 1), as leaving the box then writes it.
+        /// </summary>
+        private static void Type(Control owner, string box, string text) {
+            TextBoxBase tb = Field<TextBoxBase>(owner, box);
             tb.Text = text;
             tb.DataBindings["Text"].WriteValue();
         }
@@ -83,27 +123,128 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             return string.Join("\n", Enumerable.Range(from, to - from + 1).Select(i => "Строка " + i));
         }
 
+        /// <summary>
+        /// Runs an item of a row's menu opened over one of its boxes, as a right click opens it.
+        /// </summary>
+        private static void Menu(MacroString row, string box, string handler, string item = null) {
+            Control control = Field<Control>(row, box);
+            ContextMenuStrip menu = Field<ContextMenuStrip>(row, "cmsMacroString");
+            Message contextMenu = Message.Create(control.Handle, 0x007B, control.Handle, IntPtr.Zero);
+            typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { contextMenu });
+            menu.Close();
+            Call(row, handler, item == null ? null : Field<ToolStripMenuItem>(row, item));
+        }
+
+        private static void Choose(Form picker) {
+            Field<Button>(picker, "btnChoose").PerformClick();
+        }
+
+        private static CertificateItem Item(MacroString row) {
+            return (CertificateItem)row.bsCertificateItem.DataSource;
+        }
+
+        /// <summary>
+        /// The pages as the first lines of their rows' titles: "Соль,Строка 1|Строка 53,Перец".
+        /// </summary>
         private string Layout() {
-            return string.Join(" | ", editor.pages.Select(p => string.Join(",", p.msList.Select(m => {
-                CertificateItem item = (CertificateItem)m.bsCertificateItem.DataSource;
-                return (item.Title ?? "").Split('\n').First() + "/" + (item.Title ?? "").Split('\n').Length + "@" + m.Height;
-            }))));
+            return string.Join("|", editor.pages.Select(p => string.Join(",", p.msList.Select(m => (Item(m).Title ?? "").Split('\n')[0]))));
         }
 
         [Fact]
-        public void Explore() {
-            Open(0, new Certificate());
-            Page page1 = editor.pages[0];
-            Console.WriteLine("table " + page1.table_height_px + " " + Layout());
-            MacroString row = page1.msList[0];
-            Type(row, "tbTitle", "Соль");
-            Console.WriteLine(Layout());
-            Call(row, "mi_ms_add_Click");
+        public void NewCertificateWithThreeGoodsFlowsOntoPage2AndSavesWithItsNumbers() {
+            Certificate cert = new Certificate();
+            Open(cert);
+            Page1 page1 = (Page1)editor.pages[0];
+            Assert.Equal(CertificateManagerTests.Ref(1), Field<TextBox>(page1, "tbReferenceNo").Text);
+            Assert.Equal("1", Field<TextBox>(page1, "tbBlankNo").Text);
+            Type(page1, "tbSender", "ООО «Ромашка»");
+            Type(page1, "tbSenderAddress", "Минск, ул. Ленина, 1");
+            Type(page1, "tbDeclaratorFio", "Петров П.П.");
+            Type(page1, "tbExpert", "Сидоров С.С.");
+
+            Type(page1.msList[0], "tbItemOrder", "1");
+            Type(page1.msList[0], "tbTitle", "Соль");
+            Type(page1.msList[0], "tbItemCount", "10 т");
+            Call(page1.msList[0], "mi_ms_add_Click");
             Type(page1.msList[1], "tbTitle", Lines(1, 80));
-            Console.WriteLine(Layout());
-            Call(row, "mi_ms_add_Click");
-            Console.WriteLine(Layout());
-            foreach (Page p in editor.pages) foreach (MacroString m in p.msList) Console.WriteLine("[" + ((CertificateItem)m.bsCertificateItem.DataSource).Title.Replace("\n", "|") + "] box=" + Field<RichTextBox>(m, "tbTitle").Text.Replace("\n", "|"));
+            Call(page1.msList[0], "mi_ms_add_Click");
+            Type(editor.pages[1].msList[1], "tbTitle", "Перец");
+            Assert.Equal("Соль,Строка 1|Строка 53,Перец", Layout());
+
+            bool changed = false;
+            editor.CertificateChanged += delegate { changed = true; };
+            Assert.Empty(Dialogs(() => Call(editor, "btnSave_Click")));
+            Assert.True(changed);
+            Assert.True(editor.IsDisposed);
+
+            NHibernateSessionManager.Instance.CloseSession();
+            Certificate saved = CertificateManager.Instance.findModelById(cert.Id);
+            Assert.Equal(CertificateManagerTests.Ref(1), saved.ReferenceNo);
+            Assert.Equal(1, saved.BlankNo);
+            Assert.Equal("Сидоров С.С.", saved.Expert);
+            Assert.Equal(new[] { "Соль", Lines(1, 80), "Перец" }, saved.Items.Select(i => i.Title));
+            Assert.Equal("10 т", saved.Items[0].ItemCount);
+        }
+
+        [Fact]
+        public void SavingWithTheExpertEmptyShowsTheErrorAndLeavesTheEditorOpen() {
+            Certificate cert = WithGoods("Соль");
+            cert.Expert = null;
+            Open(cert);
+            Page1 page1 = (Page1)editor.pages[0];
+
+            Assert.Contains("Не все данные заполнены правильно.", Dialogs(() => Call(editor, "btnSave_Click")).Single());
+            Assert.True(editor.Visible);
+            ErrorProvider errors = Field<ErrorProvider>(page1, "errorProvider");
+            Assert.Equal("Ф.И.О. эксперта обязательное поле, не должно превышать 100 знаков.", errors.GetError(Field<TextBox>(page1, "tbExpert")));
+            Assert.Equal("", errors.GetError(Field<TextBox>(page1, "tbSender")));
+            Assert.Equal(0, cert.Id);
+        }
+
+        [Fact]
+        public void AFontSizeChangeAndAGoodsDeletionReflowThePages() {
+            Certificate cert = WithGoods("Соль", Lines(1, 60), "Перец");
+            Open(cert);
+            Assert.Equal("Соль,Строка 1|Строка 53,Перец", Layout());
+
+            Menu(editor.pages[0].msList[1], "tbTitle", "mi_font_size_Click", "mi_font_size_6");
+            Assert.Equal("6", cert.FSize5);
+            Assert.Equal("Соль,Строка 1,Перец", Layout());
+
+            Menu(editor.pages[0].msList[1], "tbTitle", "mi_font_size_Click", "mi_font_size_10");
+            Assert.Equal("Соль,Строка 1|Строка 47,Перец", Layout());
+
+            Menu(editor.pages[1].msList[0], "tbTitle", "mi_ms_delete_Click");
+            Assert.Equal("Соль,Перец", Layout());
+            Assert.Equal(new[] { "Соль", "Перец" }, cert.Items.Select(i => i.Title));
+        }
+
+        [Fact]
+        public void ChoosingFromTheGoodsPackageTypeAndCriteriaPickersFillsTheRow() {
+            GoodsManager.Instance.createModel(new Goods("Сахар"));
+            CodEManager.Instance.createModel(new Ecod("Мешок"));
+            CodFManager.Instance.InsertNewData(new List<Fcod> { new Fcod { Code = "П", Description = "полностью произведенный", Type = 3 } });
+            Open(WithGoods("Соль"));
+            MacroString row = editor.pages[0].msList[0];
+
+            Assert.Empty(Dialogs(() => Menu(row, "tbTitle", "mi_choose_good_Click"), Choose));
+            Assert.Empty(Dialogs(() => Menu(row, "tbPackageType", "mi_choose_packageType_Click"), Choose));
+            Assert.Empty(Dialogs(() => Menu(row, "tbCriteria", "mi_choose_criteria_Click"), Choose));
+            Assert.Equal("Соль Сахар", Item(row).Title);
+            Assert.Equal("Мешок", Item(row).PackageType);
+            Assert.Equal("П", Item(row).Origin);
+        }
+
+        [Fact]
+        public void AddingAGoodOrAPackageTypeFromARowAddsItToItsList() {
+            Open(WithGoods("Мёд"));
+            MacroString row = editor.pages[0].msList[0];
+            Type(row, "tbPackageType", "Бочка");
+
+            Assert.Contains("Элемент добавлен в справочник", Dialogs(() => Menu(row, "tbTitle", "mi_add_good_Click")).Single());
+            Assert.Contains("Элемент добавлен в справочник", Dialogs(() => Menu(row, "tbPackageType", "mi_add_packageType_Click")).Single());
+            Assert.True(GoodsManager.Instance.IsElementByTitleExists("Мёд"));
+            Assert.True(CodEManager.Instance.IsElementByTitleExists("Бочка"));
         }
     }
 }

@@ -171,6 +171,7 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor
         /// </summary>
         public void InsertMacroString(CertificateItem item, int index)
         {
+            Console.WriteLine("DBG Insert p"+pageNr+" at "+index+" ["+(item.Title??"").Replace("\n","|")+"]");
             MacroString ms = NewMacroString(item);
             msList.Insert(index, ms);
             RenderedTable();
@@ -241,11 +242,18 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor
         {
             int height = MacroStringUtils.GetRichTextBoxHeight(box);
             int reported;
+            if (box.TextLength == 0)
+            {
+                // The row ignores an empty box; its first text is a change whatever its height.
+                contentHeights.Remove(box);
+                return;
+            }
             if (!contentsResizedOn || !msList.Contains(ms) || (contentHeights.TryGetValue(box, out reported) && reported == height))
             {
                 return;
             }
             contentHeights[box] = height;
+            Console.WriteLine("DBG report p"+pageNr+" row"+msList.IndexOf(ms)+" "+box.Tag+" h="+height+" rowH="+ms.Height+" skip="+ms.skip);
             ms.richTextBox_ContentsResized(box, new ContentsResizedEventArgs(new Rectangle(0, 0, box.Width, height)));
         }
 
@@ -411,6 +419,7 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor
         /// </summary>
         public void TransferOnNextPage(int pageNr, string fieldName, string text, CertificateItem item)
         {
+            Console.WriteLine("DBG TransferOnNextPage p"+pageNr+" "+fieldName+" ["+(text??"").Replace("\n","|")+"]");
             MacroString ms = GetMacroString(item);
             if (ms != null)
             {
@@ -454,6 +463,7 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor
         /// </summary>
         public void OnMacroStringMaximize(object sender, MacroStringEventArgs e)
         {
+            Console.WriteLine("DBG OnMacroStringMaximize p"+pageNr+" "+e.FieldName+" "+e.Available_size);
             MacroString ms = (MacroString)sender;
             bool isTransfered = false;
             for (int i = msList.Count - 1; i > msList.IndexOf(ms); i--)
@@ -468,18 +478,24 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor
                     isTransfered = true;
                 }
             }
-            // The box finds the text at a point only where it shows it, so the row takes the room
-            // and the box shows its text from the top.
+            // The row measures its text in lines of MacroStringUtils' height, which may differ a
+            // little from the lines the box draws, so the text is cut at the top of the first line
+            // that does not fit by that measure. The box finds a point only where it shows it: the
+            // row takes the room, and the box shows its text from the top.
             ms.Height = e.Available_size;
             RichTextBox box = ms.tlpMain.Controls.OfType<RichTextBox>().First(c => (string)c.Tag == e.FieldName);
             box.Select(0, 0);
             box.ScrollToCaret();
-            string text = ms.GetTransferTextForMaximize(e.FieldName, e.Available_size);
+            int border = MacroStringUtils.GetRichTextBoxHeightLines(box, 0);
+            int lines = (e.Available_size - border) / (MacroStringUtils.GetRichTextBoxHeightLines(box, 1) - border);
+            string text = lines == 0 ? string.Empty
+                : ms.GetTransferTextForMaximize(e.FieldName, box.GetPositionFromCharIndex(box.GetFirstCharIndexFromLine(lines)).Y);
             TransferOnNextPage(pageNr, e.FieldName, text, (CertificateItem)ms.bsCertificateItem.DataSource);
         }
 
         public void OnAfterMacroStringMaximize(object sender, AfterMacroStringSizeChangeEventArgs e)
         {
+            Console.WriteLine("DBG AfterMax p"+pageNr+" "+e.FieldName);
             editor.OnPageContentMaximize(this, e);
         }
 
@@ -496,6 +512,7 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor
 
         public void OnAfterMacroStringMinimize(object sender, AfterMacroStringSizeChangeEventArgs e)
         {
+            Console.WriteLine("DBG AfterMin p"+pageNr+" "+e.FieldName);
             editor.OnPageContentMinimize(this, e);
             if (caretRow == sender)
             {

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using JalvaTor.Brivaria_certificate.action;
 using JalvaTor.Brivaria_certificate.Forms.messages;
 using JalvaTor.Brivaria_certificate.Forms.reference;
+using JalvaTor.Brivaria_certificate.Forms.WysiwygEditor;
 using JalvaTor.Brivaria_certificate.manager;
 using JalvaTor.Brivaria_certificate.models;
 using JalvaTor.Brivaria_certificate.util.helper;
@@ -171,6 +172,71 @@ namespace JalvaTor.Brivaria_certificate.Forms.certificate
         private void miDelete_Click(object sender, EventArgs e)
         {
             Operate(c => CertificateManager.Instance.DeleteCertificate(c), "Удалён");
+        }
+        #endregion
+
+        #region Editor
+        /// <summary>
+        /// Opens the editor in a mode (0 new, 1 edit, 2 revise, 3 duplicate) on the certificate;
+        /// the list is read again when the editor has saved it.
+        /// </summary>
+        private void OpenEditor(uint mode, Certificate certificate)
+        {
+            FrmWysiwygEditor editor = new FrmWysiwygEditor(mode, certificate) { Owner = this, currentAction = new CertificateListAction() };
+            editor.CertificateChanged += delegate { FindCertificates(); };
+            editor.Show();
+        }
+
+        /// <summary>
+        /// Opens the editor on the certificate that open builds from the selected one.
+        /// </summary>
+        private void OpenEditor(uint mode, Func<int, Certificate> open)
+        {
+            CertificateDTO selected = SelectedCertificate();
+            if (selected == null) return;
+            Run(delegate
+            {
+                OpenEditor(mode, open(selected.Id));
+                return "Редактируется: " + selected.ReferenceNo;
+            });
+        }
+
+        private void miNew_Click(object sender, EventArgs e)
+        {
+            OpenEditor(0u, new Certificate());
+        }
+
+        private void miEdit_Click(object sender, EventArgs e)
+        {
+            OpenEditor(1u, id => CertificateManager.Instance.findModelById(id));
+        }
+
+        private void miRevise_Click(object sender, EventArgs e)
+        {
+            OpenEditor(2u, id => CertificateManager.Instance.findModelById(id));
+        }
+
+        private void miDuplicate_Click(object sender, EventArgs e)
+        {
+            OpenEditor(3u, id =>
+            {
+                // The duplicate gets numbers of its own, given by the editor's action as a new
+                // certificate gets them.
+                Certificate duplicate = CertificateManager.Instance.GetDuplicateCertificate(id);
+                duplicate.ReferenceNo = null;
+                duplicate.BlankNo = 0;
+                return duplicate;
+            });
+        }
+
+        /// <summary>
+        /// The replacement is a new certificate; the editor's action saves it through
+        /// CreateReplaceBy.
+        /// </summary>
+        private void miReplace_Click(object sender, EventArgs e)
+        {
+            OpenEditor(0u, id => CertificateManager.Instance.GetReplaceByCertificate(id, Program.appSettings.AppType,
+                "Выдан взамен сертификата № " + SelectedCertificate().ReferenceNo.Trim()));
         }
         #endregion
 
@@ -438,6 +504,12 @@ namespace JalvaTor.Brivaria_certificate.Forms.certificate
                 MenuItem("Поиск...", this.miSearch_Click),
                 MenuItem("Обновить список", this.miRefresh_Click),
                 MenuItem("Связанные сертификаты", this.miRelated_Click),
+                new ToolStripSeparator(),
+                MenuItem("Новый", this.miNew_Click),
+                MenuItem("Редактировать", this.miEdit_Click),
+                MenuItem("Исправить выданный", this.miRevise_Click),
+                MenuItem("Дубликат", this.miDuplicate_Click),
+                MenuItem("Взамен", this.miReplace_Click),
                 new ToolStripSeparator(),
                 MenuItem("Выдать", this.miIssue_Click),
                 MenuItem("Аннулировать", this.miCancel_Click),
