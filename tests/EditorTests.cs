@@ -187,6 +187,19 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         }
 
         [Fact]
+        public void ShorteningAGoodsTextPullsTheRowsBackFromPage2() {
+            Certificate cert = WithGoods("Соль", Lines(1, 80), "Перец");
+            Open(cert);
+            Assert.Equal("Соль,Строка 1|Строка 53,Перец", Layout());
+
+            Type(editor.pages[0].msList[1], "tbTitle", Lines(1, 30));
+            Assert.Equal("Соль,Строка 1|Строка 75,Перец", Layout());
+            Type(editor.pages[0].msList[1], "tbTitle", Lines(1, 10));
+            Assert.Equal("Соль,Строка 1,Перец", Layout());
+            Assert.Single(cert.Items[1].SubItems);
+        }
+
+        [Fact]
         public void SavingWithTheExpertEmptyShowsTheErrorAndLeavesTheEditorOpen() {
             Certificate cert = WithGoods("Соль");
             cert.Expert = null;
@@ -202,7 +215,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         }
 
         [Fact]
-        public void AFontSizeChangeAndAGoodsDeletionReflowThePages() {
+        public void AFontSizeChangeAndAGoodsDeletionReflowThePagesAndAGoodGoesInBeforeAnother() {
             Certificate cert = WithGoods("Соль", Lines(1, 60), "Перец");
             Open(cert);
             Assert.Equal("Соль,Строка 1|Строка 53,Перец", Layout());
@@ -217,6 +230,10 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Menu(editor.pages[1].msList[0], "tbTitle", "mi_ms_delete_Click");
             Assert.Equal("Соль,Перец", Layout());
             Assert.Equal(new[] { "Соль", "Перец" }, cert.Items.Select(i => i.Title));
+
+            Menu(editor.pages[0].msList[1], "tbTitle", "mi_ms_insert_Click");
+            Assert.Equal("Соль,,Перец", Layout());
+            Assert.Equal(new[] { "Соль", null, "Перец" }, cert.Items.Select(i => i.Title));
         }
 
         [Fact]

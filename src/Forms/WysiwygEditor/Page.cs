@@ -171,7 +171,6 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor
         /// </summary>
         public void InsertMacroString(CertificateItem item, int index)
         {
-            Console.WriteLine("DBG Insert p"+pageNr+" at "+index+" ["+(item.Title??"").Replace("\n","|")+"]");
             MacroString ms = NewMacroString(item);
             msList.Insert(index, ms);
             RenderedTable();
@@ -253,7 +252,6 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor
                 return;
             }
             contentHeights[box] = height;
-            Console.WriteLine("DBG report p"+pageNr+" row"+msList.IndexOf(ms)+" "+box.Tag+" h="+height+" rowH="+ms.Height+" skip="+ms.skip);
             ms.richTextBox_ContentsResized(box, new ContentsResizedEventArgs(new Rectangle(0, 0, box.Width, height)));
         }
 
@@ -419,7 +417,6 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor
         /// </summary>
         public void TransferOnNextPage(int pageNr, string fieldName, string text, CertificateItem item)
         {
-            Console.WriteLine("DBG TransferOnNextPage p"+pageNr+" "+fieldName+" ["+(text??"").Replace("\n","|")+"]");
             MacroString ms = GetMacroString(item);
             if (ms != null)
             {
@@ -463,7 +460,6 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor
         /// </summary>
         public void OnMacroStringMaximize(object sender, MacroStringEventArgs e)
         {
-            Console.WriteLine("DBG OnMacroStringMaximize p"+pageNr+" "+e.FieldName+" "+e.Available_size);
             MacroString ms = (MacroString)sender;
             bool isTransfered = false;
             for (int i = msList.Count - 1; i > msList.IndexOf(ms); i--)
@@ -495,7 +491,6 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor
 
         public void OnAfterMacroStringMaximize(object sender, AfterMacroStringSizeChangeEventArgs e)
         {
-            Console.WriteLine("DBG AfterMax p"+pageNr+" "+e.FieldName);
             editor.OnPageContentMaximize(this, e);
         }
 
@@ -510,10 +505,18 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor
             caretPos = e.Current_cursor_pos;
         }
 
+        /// <summary>
+        /// The editor pulls back one row, or a part of it, from the next page at a time: it is asked
+        /// again while whole rows come back.
+        /// </summary>
         public void OnAfterMacroStringMinimize(object sender, AfterMacroStringSizeChangeEventArgs e)
         {
-            Console.WriteLine("DBG AfterMin p"+pageNr+" "+e.FieldName);
-            editor.OnPageContentMinimize(this, e);
+            MacroString next;
+            do
+            {
+                next = GetNextMacroString(pageNr);
+                editor.OnPageContentMinimize(this, e);
+            } while (next != null && next != GetNextMacroString(pageNr));
             if (caretRow == sender)
             {
                 // SetSelection places the caret before the given position.

@@ -17,6 +17,13 @@ namespace JalvaTor.Brivaria_certificate.Forms.controls
         public Color PromptForeColor { get; set; }
         public bool FocusSelect { get; set; }
 
+        public PromptedTextBox()
+        {
+            // Mono's TextBox keeps a menu of its own, shown instead of ContextMenuStrip until
+            // ContextMenu is set.
+            ContextMenu = null;
+        }
+
         protected override void OnEnter(EventArgs e)
         {
             base.OnEnter(e);
