@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using JalvaTor.Brivaria_certificate.manager;
 using JalvaTor.Brivaria_certificate.models;
@@ -10,8 +9,8 @@ using JalvaTor.Framework.model;
 using JalvaTor.Framework.service;
 using JalvaTor.Framework.util;
 using JalvaTor.Framework.util.enumeration;
-using NHibernate;
 using Xunit;
+using static JalvaTor.Brivaria_certificate.Tests.DbFixture;
 using static JalvaTor.Framework.util.xml.PojoClasses;
 
 namespace JalvaTor.Brivaria_certificate.Tests {
@@ -44,15 +43,8 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         private readonly IDictionary<string, Expression> expressions = new DtoAction().Expressions;
 
         public CertificateDTOTests(DbFixture db) {
-            db.ClearAllTables();
-            GlobalContextService.SetGlobalResourseManager(new JalvaTor.Brivaria_certificate.util.GlobalResourceManager(new CultureInfo("ru-RU")));
-            // The registered workstation with its key file, as the start-up leaves it, and another one.
-            IcodInfo icod = new IcodInfo { sertType = "Resolution TTC", belmevelNr = 7, armNr = 2, belmevelName = "ТПП" };
-            StarterManager starter = new StarterManager();
-            starter.AddNewArm(icod, "1.0");
-            starter.AddNewIcod(icod, "i.cod");
-            arm = ArmManager.Instance.GetArm();
-            otherArm = starter.AddNewArm(new IcodInfo { belmevelNr = 7, armNr = 3, belmevelName = "ТПП" }, "1.0");
+            arm = db.BehindKeyCheck();
+            otherArm = new StarterManager().AddNewArm(new IcodInfo { belmevelNr = 7, armNr = 3, belmevelName = "ТПП" }, "1.0");
             expressions["Arm"].ExpValue = arm;
         }
 
@@ -63,13 +55,8 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Certificate cert = new Certificate { Arm = arm, Status = (int)status, ReferenceNo = refNo, Sender = sender, Created = issued, Issued = issued, Declaration = issued };
             foreach (string title in titles)
                 cert.Items.Add(new CertificateItem { Title = title, Certificate = cert });
-            ISession session = NHibernateSessionManager.Instance.GetSession();
-            using (ITransaction tx = session.BeginTransaction()) {
-                session.Save(cert);
-                session.Save(new CertificateSearch(cert.Id, string.Join(" ", titles)));
-                tx.Commit();
-            }
-            NHibernateSessionManager.Instance.CloseSession();
+            Raw(cert);
+            Raw(new CertificateSearch(cert.Id, string.Join(" ", titles)));
             return cert;
         }
 
@@ -107,12 +94,8 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Add(arm, CertificateStatus.issued, "1007000001", "A", DateTime.Today);
             Certificate duplicate = new Certificate { Arm = arm, ReferenceNo = "1007000002", DuplicateFor = "1007000001" };
             Certificate replacement = new Certificate { Arm = arm, ReferenceNo = "1007000003", ReplacementFor = "1007000001" };
-            ISession session = NHibernateSessionManager.Instance.GetSession();
-            using (ITransaction tx = session.BeginTransaction()) {
-                session.Save(duplicate);
-                session.Save(replacement);
-                tx.Commit();
-            }
+            Raw(duplicate);
+            Raw(replacement);
             Add(arm, CertificateStatus.issued, "1007000004", "B", DateTime.Today);
 
             CertificateDTO dto = CertificateDTOManager.Instance.GetCertificateByRefNo("1007000001");

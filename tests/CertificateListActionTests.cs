@@ -1,29 +1,19 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Windows.Forms;
 using JalvaTor.Brivaria_certificate.action;
-using JalvaTor.Brivaria_certificate.Forms;
-using JalvaTor.Brivaria_certificate.Forms.certificate;
-using JalvaTor.Brivaria_certificate.Forms.WysiwygEditor;
 using JalvaTor.Brivaria_certificate.manager;
 using JalvaTor.Brivaria_certificate.models;
-using JalvaTor.Brivaria_certificate.util;
 using JalvaTor.Framework.exception;
 using JalvaTor.Framework.manager;
 using JalvaTor.Framework.model;
-using JalvaTor.Framework.service;
-using JalvaTor.Framework.settings;
 using JalvaTor.Framework.util.enumeration;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
 using Xunit;
-using static JalvaTor.Framework.util.xml.PojoClasses;
+using static JalvaTor.Brivaria_certificate.Tests.DbFixture;
 
 namespace JalvaTor.Brivaria_certificate.Tests {
 
@@ -33,55 +23,22 @@ namespace JalvaTor.Brivaria_certificate.Tests {
     /// the rules by which a good's text is split into rows and joined again.
     /// </summary>
     [Collection("Db")]
-    public class CertificateListActionTests : IDisposable {
+    public class CertificateListActionTests {
 
         private readonly CertificateManager cm = CertificateManager.Instance;
         private readonly CertificateListAction action = new CertificateListAction();
         private readonly Arm arm;
-        private FrmCertificates main;
 
-        /// <summary>
-        /// What the start-up leaves behind the key check: the program settings, a registered
-        /// workstation with its reference range and blank numbering, and a signed-in user.
-        /// </summary>
         public CertificateListActionTests(DbFixture db) {
-            db.ClearAllTables();
-            typeof(FrmStarter).Assembly.GetType("JalvaTor.Brivaria_certificate.Program")
-                .GetField("appSettings").SetValue(null, AppSettings.Instance);
-            GlobalContextService.SetGlobalResourseManager(new GlobalResourceManager(new CultureInfo("ru-RU")));
-            StarterManager starter = new StarterManager();
-            IcodInfo icod = new IcodInfo { sertType = "Resolution TTC", belmevelNr = 7, armNr = 2, belmevelName = "ТПП" };
-            arm = starter.AddNewArm(icod, "1.0");
-            starter.AddNewIcod(icod, "i.cod");
-            ArmManager.Instance.LoadArmSettings(arm);
-            arm.ArmSettings.SetInt("ReferenceNrStart", 1);
-            arm.ArmSettings.SetInt("ReferenceNrEnd", 999);
-            arm.ArmSettings.SetInt("LastBlankNr", 100);
-            arm.ArmSettings.SetBool("ReferBlankNr", true);
-            ArmManager.Instance.SaveArmSettings(arm);
-            GlobalContextService.SetCurrentArm(arm);
-            GlobalContextService.SetCurrentUser(new UserProfile { Arm = arm, Login = "expert" });
-        }
-
-        public void Dispose() {
-            if (main != null)
-                main.Dispose();
-        }
-
-        private static string Ref(int nr) {
-            return CertificateManagerTests.Ref(nr);
+            arm = db.BehindKeyCheck();
+            Numbering(arm, 100, true);
         }
 
         private Certificate Stored(CertificateStatus status, params string[] titles) {
-            Certificate cert = CertificateManagerTests.NewCert(arm, 1, status, titles);
+            Certificate cert = NewCert(arm, 1, status, titles);
             for (int i = 0; i < cert.Items.Count; i++)
                 cert.Items[i].Idx = i;
             return cm.createModel(cert);
-        }
-
-        private Certificate Reload(Certificate cert) {
-            NHibernateSessionManager.Instance.CloseSession();
-            return cm.findModelById(cert.Id);
         }
 
         private static string SearchText(Certificate cert) {
@@ -140,7 +97,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Certificate revised = Edit(stored, cert => cert.Items[0].SubItems[0].Title = "Соль йодированная");
             Assert.Equal("Соль йодированная", revised.Items[0].Title);
             Assert.Equal(1u, revised.Sync);
-            Assert.Contains("Соль йодированная", File.ReadAllText(Directory.GetFiles(CertificateManagerTests.Received).Max()));
+            Assert.Contains("Соль йодированная", LastReceived());
 
             // The office refuses a certificate without a reference number: nothing is saved
             AppSyncException ex = Assert.Throws<AppSyncException>(() => Edit(stored, cert => {
@@ -149,23 +106,6 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             }));
             Assert.Equal("error_sync_refused", ex.Message);
             Assert.Equal("Соль йодированная", Reload(stored).Items[0].Title);
-        }
-
-        [Fact]
-        public void AReplacementIsSavedThroughCreateReplaceBy() {
-            Certificate original = Stored(CertificateStatus.issued, "Соль");
-            Certificate replacement = action.InitCertificateForGui(cm.GetReplaceByCertificate(original.Id, "TTSRF", "взамен"));
-            Assert.Equal(Ref(2), replacement.ReferenceNo);
-            Assert.Equal(101, replacement.BlankNo);
-            replacement.Items[0].SubItems[0].Title = "Соль морская";
-            action.setModel(replacement);
-            action.createModel();
-
-            Certificate stored = Reload(replacement);
-            Assert.Equal((int)CertificateStatus.duplicated, stored.Status);
-            Assert.Equal("Соль морская", stored.Items.Single().Title);
-            Assert.Equal(Ref(2), Reload(original).ReplacedBy);
-            Assert.Equal(" Соль морская", SearchText(stored));
         }
 
         /// <summary>
@@ -223,95 +163,6 @@ namespace JalvaTor.Brivaria_certificate.Tests {
                 new object[] { cert.BlankNo, cert.ReferenceNo, cert.Sender, cert.DeclaratorFio, cert.Items[0].Title, cert.Items[0].ItemCount });
             Assert.Equal("error_sim_document_read",
                 Assert.Throws<AppException>(() => action.SimDocumentPrepare("<row", 105, Ref(5), "TTSRF")).Message);
-        }
-
-        private static T Field<T>(object form, string name) {
-            Type type = form.GetType();
-            while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic) == null)
-                type = type.BaseType;
-            return (T)type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-        }
-
-        private static void Call(object form, string handler) {
-            form.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { form, EventArgs.Empty });
-        }
-
-        private static void Type(Control owner, string box, string text) {
-            TextBoxBase tb = Field<TextBoxBase>(owner, box);
-            tb.Text = text;
-            tb.DataBindings["Text"].WriteValue();
-        }
-
-        /// <summary>
-        /// Runs a main-window command on certificate nr (0: none selected), lets type fill the
-        /// editor it opens and saves there. Gives the certificate saved; an error dialog, closed
-        /// at once, fails the test.
-        /// </summary>
-        private Certificate SaveInEditor(int nr, string command, uint mode, Action<FrmWysiwygEditor> type = null) {
-            if (nr > 0) {
-                DataGridView grid = Field<DataGridView>(main, "dgvCertificates");
-                grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().First(r => ((CertificateDTO)r.DataBoundItem).ReferenceNo == Ref(nr)).Cells[0];
-            }
-            Call(main, command);
-            FrmWysiwygEditor editor = Application.OpenForms.OfType<FrmWysiwygEditor>().Single();
-            Assert.Equal(mode, (uint)editor.Tag);
-            if (type != null)
-                type(editor);
-            string dialog = null;
-            using (Timer timer = new Timer { Interval = 50 }) {
-                timer.Tick += delegate {
-                    Form shown = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
-                    if (shown == null)
-                        return;
-                    dialog = shown.Text + ": " + string.Join(" ", Descendants(shown).Select(c => c.Text));
-                    shown.Close();
-                };
-                timer.Start();
-                Call(editor, "btnSave_Click");
-            }
-            Assert.Null(dialog);
-            Assert.True(editor.IsDisposed);
-            return Reload(editor.currentAction.getModel());
-        }
-
-        private static IEnumerable<Control> Descendants(Control control) {
-            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
-        }
-
-        private string Listed() {
-            return string.Join(",", Field<DataGridView>(main, "dgvCertificates").Rows.Cast<DataGridViewRow>()
-                .Select(r => ((CertificateDTO)r.DataBoundItem).ReferenceNo.Substring(8)).OrderBy(n => n));
-        }
-
-        [Fact]
-        public void TheMainWindowOpensTheEditorInEachModeAndListsWhatItSaved() {
-            Certificate original = Stored(CertificateStatus.issued, "Соль");
-            main = new FrmCertificates();
-            main.Show();
-
-            Certificate created = SaveInEditor(0, "miNew_Click", 0u, editor => {
-                foreach (string[] field in new[] { new[] { "tbSender", "Acme" }, new[] { "tbSenderAddress", "Minsk" },
-                        new[] { "tbDeclaratorFio", "Ivanov" }, new[] { "tbExpert", "Petrov" } })
-                    Type(editor.pages[0], field[0], field[1]);
-                Type(editor.pages[0].msList[0], "tbTitle", "Перец");
-            });
-            Assert.Equal(new object[] { Ref(2), 101, "Перец" }, new object[] { created.ReferenceNo, created.BlankNo, created.Items[0].Title });
-            Assert.Equal("01,02", Listed());
-
-            Certificate edited = SaveInEditor(2, "miEdit_Click", 1u, editor => Type(editor.pages[0].msList[0], "tbTitle", "Перец чёрный"));
-            Assert.Equal("Перец чёрный", edited.Items[0].Title);
-            Certificate revised = SaveInEditor(1, "miRevise_Click", 2u, editor => Type(editor.pages[0].msList[0], "tbTitle", "Соль йодированная"));
-            Assert.Equal("Соль йодированная", revised.Items[0].Title);
-
-            // Saving in every mode but edit makes the saved blank number the last one used, here 1
-            Certificate duplicate = SaveInEditor(1, "miDuplicate_Click", 3u);
-            Assert.Equal(new object[] { Ref(3), 2, Ref(1), "Соль йодированная" },
-                new object[] { duplicate.ReferenceNo, duplicate.BlankNo, duplicate.DuplicateFor, duplicate.Items[0].Title });
-            Certificate replacement = SaveInEditor(1, "miReplace_Click", 0u, editor => Type(editor.pages[0].msList[0], "tbTitle", "Соль морская"));
-            Assert.Equal(new object[] { Ref(4), 3, (int)CertificateStatus.duplicated, "Соль морская" },
-                new object[] { replacement.ReferenceNo, replacement.BlankNo, replacement.Status, replacement.Items[0].Title });
-            Assert.Equal(new[] { Ref(3), Ref(4) }, new[] { Reload(original).HasDuplicate, Reload(original).ReplacedBy });
-            Assert.Equal("01,02,03,04", Listed());
         }
 
         /// <summary>

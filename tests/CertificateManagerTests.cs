@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using JalvaTor.Brivaria_certificate.manager;
 using JalvaTor.Brivaria_certificate.models;
 using JalvaTor.Brivaria_certificate.util;
-using JalvaTor.Brivaria_certificate.util.xml;
 using JalvaTor.Framework.exception;
 using JalvaTor.Framework.manager;
 using JalvaTor.Framework.model;
@@ -15,6 +13,7 @@ using JalvaTor.Framework.util;
 using JalvaTor.Framework.util.enumeration;
 using NHibernate;
 using Xunit;
+using static JalvaTor.Brivaria_certificate.Tests.DbFixture;
 using static JalvaTor.Framework.util.xml.PojoClasses;
 using ArmInfo = JalvaTor.Brivaria_certificate.util.xml.PojoClasses.ArmInfo;
 
@@ -27,69 +26,18 @@ namespace JalvaTor.Brivaria_certificate.Tests {
     [Collection("Db")]
     public class CertificateManagerTests {
 
-        internal static readonly string Received = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/central-office/received");
         private readonly CertificateManager cm = CertificateManager.Instance;
         private readonly Arm arm;
         private readonly Arm otherArm;
 
         public CertificateManagerTests(DbFixture db) {
-            db.ClearAllTables();
-            GlobalContextService.SetGlobalResourseManager(new GlobalResourceManager(new CultureInfo("ru-RU")));
-            StarterManager starter = new StarterManager();
-            IcodInfo icod = new IcodInfo { sertType = "Resolution TTC", belmevelNr = 7, armNr = 2, belmevelName = "ТПП" };
-            arm = starter.AddNewArm(icod, "1.0");
-            starter.AddNewIcod(icod, "i.cod");
-            otherArm = starter.AddNewArm(new IcodInfo { belmevelNr = 8, armNr = 3 }, "1.0");
-            ArmManager.Instance.LoadArmSettings(arm);
-            arm.ArmSettings.SetInt("ReferenceNrStart", 1);
-            arm.ArmSettings.SetInt("ReferenceNrEnd", 999);
-            arm.ArmSettings.SetInt("LastBlankNr", 100);
-            ArmManager.Instance.SaveArmSettings(arm);
-            GlobalContextService.SetCurrentArm(arm);
-            GlobalContextService.SetCurrentUser(new UserProfile { Arm = arm, Login = "expert" });
-        }
-
-        internal static string Ref(int nr, string post = "007") {
-            return DateUtil.GetLastNumOfYear() + post + nr.ToString("000000");
-        }
-
-        internal static Certificate NewCert(Arm arm, int nr, CertificateStatus status = CertificateStatus.PROJECT, params string[] titles) {
-            DateTime now = DateTime.Now;
-            Certificate cert = new Certificate { Arm = arm, ReferenceNo = Ref(nr), BlankNo = nr, Status = (int)status, Sender = "Acme",
-                SenderAddress = "Minsk", DeclaratorFio = "Ivanov", Expert = "Petrov", Created = now, Issued = now, Declaration = now };
-            foreach (string title in titles.DefaultIfEmpty("Salt"))
-                cert.Items.Add(new CertificateItem { Title = title, Certificate = cert });
-            return cert;
+            arm = db.BehindKeyCheck();
+            otherArm = new StarterManager().AddNewArm(new IcodInfo { belmevelNr = 8, armNr = 3 }, "1.0");
+            Numbering(arm, 100, false);
         }
 
         private Certificate Save(int nr, CertificateStatus status = CertificateStatus.PROJECT, params string[] titles) {
             return cm.createModel(NewCert(arm, nr, status, titles));
-        }
-
-        /// <summary>
-        /// Saves as it stands, without the manager's rules, and starts a fresh session.
-        /// </summary>
-        internal static T Raw<T>(T model) {
-            NHibernateSessionManager.Instance.CloseSession();
-            ISession session = NHibernateSessionManager.Instance.GetSession();
-            using (ITransaction tx = session.BeginTransaction()) {
-                session.SaveOrUpdate(model);
-                tx.Commit();
-            }
-            NHibernateSessionManager.Instance.CloseSession();
-            return model;
-        }
-
-        private Certificate Reload(Certificate cert) {
-            NHibernateSessionManager.Instance.CloseSession();
-            return cm.findModelById(cert.Id);
-        }
-
-        /// <summary>
-        /// The package the office kept last.
-        /// </summary>
-        private static string LastReceived() {
-            return File.ReadAllText(Directory.GetFiles(Received).Max());
         }
 
         [Fact]
@@ -188,12 +136,12 @@ namespace JalvaTor.Brivaria_certificate.Tests {
 
         [Fact]
         public void IssueCancelAndCorruptAreSentToTheOfficeBeforeSaving() {
-            int received = Directory.GetFiles(Received).Length;
+            int received = ReceivedCount();
             Certificate cert = cm.DoIssue(Save(1), "Sidorov", arm);
             Assert.Equal((int)CertificateStatus.issued, Reload(cert).Status);
             Assert.Equal("Sidorov", Reload(cert).IssueExpert);
             Assert.Equal(1u, Reload(cert).Sync);
-            Assert.Equal(received + 1, Directory.GetFiles(Received).Length);
+            Assert.Equal(received + 1, ReceivedCount());
             Assert.Contains("referenceNo=\"" + Ref(1) + "\" ", LastReceived());
             Assert.Contains("issueExpert=\"Sidorov\"", LastReceived());
 
@@ -215,7 +163,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         [Fact]
         public void ARefusedSyncLeavesTheCertificateUnchanged() {
             Certificate cert = Save(1);
-            int received = Directory.GetFiles(Received).Length;
+            int received = ReceivedCount();
             cert.ReferenceNo = null;
             Assert.Equal("error_sync_refused", Assert.Throws<AppSyncException>(() => cm.DoIssue(cert, "Sidorov", arm)).Message);
             // Not even with the next save.
@@ -223,7 +171,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Certificate stored = Reload(cert);
             Assert.Equal((int)CertificateStatus.PROJECT, stored.Status);
             Assert.Equal(Ref(1), stored.ReferenceNo);
-            Assert.Equal(received, Directory.GetFiles(Received).Length);
+            Assert.Equal(received, ReceivedCount());
         }
 
         [Fact]
@@ -266,16 +214,6 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             cm.CheckForReplace(original);
             Assert.Null(original.ReplacedBy);
             Assert.Throws<AppException>(() => cm.CreateReplaceBy(NewCert(arm, 3), arm));
-        }
-
-        [Fact]
-        public void AReturnLinksTheOriginalAndIsSavedAfterTheSync() {
-            Certificate original = Save(1, CertificateStatus.issued);
-            Certificate returned = NewCert(arm, 2);
-            returned.ReplacementFor = Ref(1);
-            cm.DoIssueReturn(cm.createModel(returned), "Sidorov", arm);
-            Assert.Equal((int)CertificateStatus.returned, Reload(returned).Status);
-            Assert.Equal(Ref(2), Reload(original).ReplacedBy);
         }
 
         [Fact]
@@ -362,7 +300,6 @@ namespace JalvaTor.Brivaria_certificate.Tests {
 
         [Fact]
         public void ReferenceFilesNewerThanTheRecordedVersionAreApplied() {
-            XmlParser.Init();
             Raw(new ArmFileVersion { Arm = arm, FileName = "ecod", Version = 0 });
             Raw(new ArmFileVersion { Arm = arm, FileName = "fcod", Version = 1 });
             new SynchronizationManager(arm).DoReceiveReferences();

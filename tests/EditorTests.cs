@@ -1,25 +1,17 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using JalvaTor.Brivaria_certificate.action;
-using JalvaTor.Brivaria_certificate.Forms;
 using JalvaTor.Brivaria_certificate.Forms.controls;
-using JalvaTor.Brivaria_certificate.Forms.reference;
 using JalvaTor.Brivaria_certificate.Forms.WysiwygEditor;
 using JalvaTor.Brivaria_certificate.manager;
 using JalvaTor.Brivaria_certificate.models;
-using JalvaTor.Brivaria_certificate.util;
-using JalvaTor.Brivaria_certificate.util.helper;
 using JalvaTor.Framework.manager;
-using JalvaTor.Framework.model;
-using JalvaTor.Framework.service;
-using JalvaTor.Framework.settings;
 using Xunit;
-using static JalvaTor.Framework.util.xml.PojoClasses;
+using static JalvaTor.Brivaria_certificate.Tests.DbFixture;
+using static JalvaTor.Brivaria_certificate.Tests.Ui;
 using ErrorProvider = JalvaTor.Brivaria_certificate.Forms.controls.ErrorProvider;
 
 namespace JalvaTor.Brivaria_certificate.Tests {
@@ -35,67 +27,12 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         private FrmWysiwygEditor editor;
 
         public EditorTests(DbFixture db) {
-            db.ClearAllTables();
-            typeof(FrmStarter).Assembly.GetType("JalvaTor.Brivaria_certificate.Program").GetField("appSettings")
-                .SetValue(null, AppSettings.Instance);
-            GlobalContextService.SetGlobalResourseManager(new GlobalResourceManager(new CultureInfo("ru-RU")));
-            IcodInfo icod = new IcodInfo { sertType = "Resolution TTC", belmevelNr = 7, armNr = 2, belmevelName = "ТПП" };
-            StarterManager starter = new StarterManager();
-            Arm arm = starter.AddNewArm(icod, "1.0");
-            starter.AddNewIcod(icod, "i.cod");
-            arm.ArmSettings.InitDefaultArmSettings(arm);
-            ArmSettingsHelper.ReferenceNrStart = 1;
-            ArmSettingsHelper.ReferenceNrEnd = 999;
-            ArmSettingsHelper.ReferBlankNr = true;
-            ArmManager.Instance.SaveArmSettings(arm);
-            GlobalContextService.SetCurrentUser(new UserProfileManager().createModel(
-                new UserProfile { Arm = arm, Login = "expert", Password = "secret" }));
+            Numbering(db.BehindKeyCheck(), 0, true);
         }
 
         public void Dispose() {
             if (editor != null)
                 editor.Dispose();
-        }
-
-        private static T Field<T>(object form, string name) {
-            Type type = form.GetType();
-            while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic) == null)
-                type = type.BaseType;
-            return (T)type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-        }
-
-        private static void Call(object target, string handler, object sender = null) {
-            target.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(target, new object[] { sender ?? target, EventArgs.Empty });
-        }
-
-        /// <summary>
-        /// Runs act and gives the texts of the modal dialogs it shows, closing each; drive, when
-        /// given, handles the first dialog instead.
-        /// </summary>
-        private static List<string> Dialogs(Action act, Action<Form> drive = null) {
-            List<string> shown = new List<string>();
-            using (Timer timer = new Timer { Interval = 50 }) {
-                timer.Tick += delegate {
-                    Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
-                    if (dialog == null)
-                        return;
-                    if (drive != null) {
-                        drive(dialog);
-                        drive = null;
-                        return;
-                    }
-                    shown.Add(string.Join(" ", Descendants(dialog).Select(c => c.Text)));
-                    dialog.Close();
-                };
-                timer.Start();
-                act();
-            }
-            return shown;
-        }
-
-        private static IEnumerable<Control> Descendants(Control control) {
-            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
         }
 
         private void Open(Certificate cert) {
@@ -108,15 +45,6 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             foreach (string title in titles)
                 cert.Items.Add(new CertificateItem { Title = title, Certificate = cert });
             return cert;
-        }
-
-        /// <summary>
-        /// Types text into a box of a row (or of page 1), as leaving the box then writes it.
-        /// </summary>
-        private static void Type(Control owner, string box, string text) {
-            TextBoxBase tb = Field<TextBoxBase>(owner, box);
-            tb.Text = text;
-            tb.DataBindings["Text"].WriteValue();
         }
 
         private static string Lines(int from, int to) {
@@ -155,7 +83,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Certificate cert = new Certificate();
             Open(cert);
             Page1 page1 = (Page1)editor.pages[0];
-            Assert.Equal(CertificateManagerTests.Ref(1), Field<TextBox>(page1, "tbReferenceNo").Text);
+            Assert.Equal(Ref(1), Field<TextBox>(page1, "tbReferenceNo").Text);
             Assert.Equal("1", Field<TextBox>(page1, "tbBlankNo").Text);
             Type(page1, "tbSender", "ООО «Ромашка»");
             Type(page1, "tbSenderAddress", "Минск, ул. Ленина, 1");
@@ -179,7 +107,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
 
             NHibernateSessionManager.Instance.CloseSession();
             Certificate saved = CertificateManager.Instance.findModelById(cert.Id);
-            Assert.Equal(CertificateManagerTests.Ref(1), saved.ReferenceNo);
+            Assert.Equal(Ref(1), saved.ReferenceNo);
             Assert.Equal(1, saved.BlankNo);
             Assert.Equal("Сидоров С.С.", saved.Expert);
             Assert.Equal(new[] { "Соль", Lines(1, 80), "Перец" }, saved.Items.Select(i => i.Title));

@@ -1,24 +1,19 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using JalvaTor.Brivaria_certificate.Forms;
 using JalvaTor.Brivaria_certificate.Forms.certificate;
+using JalvaTor.Brivaria_certificate.Forms.WysiwygEditor;
 using JalvaTor.Brivaria_certificate.manager;
 using JalvaTor.Brivaria_certificate.models;
-using JalvaTor.Brivaria_certificate.util;
 using JalvaTor.Brivaria_certificate.util.helper;
-using JalvaTor.Brivaria_certificate.util.xml;
 using JalvaTor.Framework.manager;
 using JalvaTor.Framework.model;
-using JalvaTor.Framework.service;
-using JalvaTor.Framework.settings;
 using JalvaTor.Framework.util.enumeration;
-using NHibernate;
 using Xunit;
+using static JalvaTor.Brivaria_certificate.Tests.DbFixture;
+using static JalvaTor.Brivaria_certificate.Tests.Ui;
 using static JalvaTor.Framework.util.xml.PojoClasses;
 
 namespace JalvaTor.Brivaria_certificate.Tests {
@@ -36,21 +31,9 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         private FrmCertificates main;
 
         public MainWindowTests(DbFixture db) {
-            db.ClearAllTables();
-            // What Program.Main and FrmStarter set up before the sign-in.
-            typeof(FrmStarter).Assembly.GetType("JalvaTor.Brivaria_certificate.Program").GetField("appSettings")
-                .SetValue(null, AppSettings.Instance);
-            GlobalContextService.SetGlobalResourseManager(new GlobalResourceManager(new CultureInfo("ru-RU")));
-            XmlParser.Init();
-            IcodInfo icod = new IcodInfo { sertType = "Resolution TTC", belmevelNr = 7, armNr = 2, belmevelName = "ТПП" };
-            StarterManager starter = new StarterManager();
-            arm = starter.AddNewArm(icod, "1.0");
-            starter.AddNewIcod(icod, "i.cod");
-            arm.ArmSettings.InitDefaultArmSettings(arm);
+            arm = db.BehindKeyCheck();
             ArmSettingsHelper.Expert = "Сидоров";
             ArmManager.Instance.SaveArmSettings(arm);
-            GlobalContextService.SetCurrentUser(new UserProfileManager().createModel(
-                new UserProfile { Arm = arm, Login = "expert", Password = "secret" }));
         }
 
         public void Dispose() {
@@ -59,26 +42,9 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         }
 
         private Certificate Save(int nr, CertificateStatus status, string sender, params string[] titles) {
-            Certificate cert = CertificateManagerTests.NewCert(arm, nr, status, titles);
+            Certificate cert = NewCert(arm, nr, status, titles);
             cert.Sender = sender;
             return cm.createModel(cert);
-        }
-
-        private static void Sql(string sql, params object[] args) {
-            ISession session = NHibernateSessionManager.Instance.GetSession();
-            IQuery query = session.CreateSQLQuery(sql);
-            for (int i = 0; i < args.Length; i++)
-                query.SetParameter(i, args[i]);
-            query.ExecuteUpdate();
-            NHibernateSessionManager.Instance.CloseSession();
-        }
-
-        private static T Field<T>(object form, string name) {
-            return (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-        }
-
-        private static void Call(object form, string name) {
-            form.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { form, EventArgs.Empty });
         }
 
         private void ShowMain() {
@@ -95,10 +61,14 @@ namespace JalvaTor.Brivaria_certificate.Tests {
                 .Select(r => ((CertificateDTO)r.DataBoundItem).ReferenceNo).Select(r => r.Substring(r.Length - 6)));
         }
 
+        private string Sorted() {
+            return string.Join(",", Listed().Split(',').OrderBy(n => n));
+        }
+
         private void Select(int nr) {
             DataGridView grid = Field<DataGridView>(main, "dgvCertificates");
             grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>()
-                .First(r => ((CertificateDTO)r.DataBoundItem).ReferenceNo == CertificateManagerTests.Ref(nr)).Cells[0];
+                .First(r => ((CertificateDTO)r.DataBoundItem).ReferenceNo == Ref(nr)).Cells[0];
         }
 
         /// <summary>
@@ -106,25 +76,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         /// to drive once; any other dialog (an error message) is closed and fails the test.
         /// </summary>
         private void Run(string handler, Action<Form> drive = null) {
-            string unexpected = null;
-            using (Timer timer = new Timer { Interval = 100 }) {
-                timer.Tick += delegate {
-                    Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
-                    if (dialog == null)
-                        return;
-                    Action<Form> d = drive;
-                    drive = null;
-                    if (d != null) {
-                        d(dialog);
-                    } else {
-                        unexpected = dialog.Text + ": " + string.Join(" ", Descendants(dialog).Select(c => c.Text));
-                        dialog.Close();
-                    }
-                };
-                timer.Start();
-                Call(main, handler);
-            }
-            Assert.Null(unexpected);
+            Assert.Empty(Dialogs(() => Call(main, handler), drive));
         }
 
         /// <summary>
@@ -152,20 +104,11 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Assert.Equal(status, Field<DataGridView>(main, "dgvCertificates").CurrentRow.Cells[2].FormattedValue);
         }
 
-        private static int ReceivedCount() {
-            return Directory.GetFiles(CertificateManagerTests.Received).Length;
-        }
-
-        private Certificate Reload(Certificate cert) {
-            NHibernateSessionManager.Instance.CloseSession();
-            return cm.findModelById(cert.Id);
-        }
-
         [Fact]
         public void SigningInOpensTheMainWindowWithTheWorkstationsCertificates() {
             Save(1, CertificateStatus.PROJECT, "Acme", "Salt", "Pepper");
             Save(2, CertificateStatus.issued, "Beta");
-            CertificateManagerTests.Raw(CertificateManagerTests.NewCert(new StarterManager().AddNewArm(new IcodInfo { belmevelNr = 7, armNr = 3 }, "1.0"), 3));
+            Raw(NewCert(new StarterManager().AddNewArm(new IcodInfo { belmevelNr = 7, armNr = 3 }, "1.0"), 3));
 
             List<FrmCertificates> before = Application.OpenForms.OfType<FrmCertificates>().ToList();
             using (FrmLogin login = new FrmLogin(true)) {
@@ -257,8 +200,8 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Certificate a = Save(1, CertificateStatus.PROJECT, "Acme");
             Certificate b = Save(2, CertificateStatus.PROJECT, "Acme");
             Certificate c = Save(3, CertificateStatus.PROJECT, "Acme");
-            Certificate returned = CertificateManagerTests.NewCert(arm, 4);
-            returned.ReplacementFor = CertificateManagerTests.Ref(2);
+            Certificate returned = NewCert(arm, 4);
+            returned.ReplacementFor = Ref(2);
             cm.createModel(returned);
             ShowMain();
             int received = ReceivedCount();
@@ -273,13 +216,62 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Assert.Equal((int)CertificateStatus.duplicatedForReject, Reload(a).Status);
             Assert.Equal("Сидоров", Reload(a).IssueExpert);
             Assert.Equal((int)CertificateStatus.returned, Reload(returned).Status);
-            Assert.Equal(CertificateManagerTests.Ref(4), Reload(b).ReplacedBy);
+            Assert.Equal(Ref(4), Reload(b).ReplacedBy);
             Assert.Equal((int)CertificateStatus.corrupt, Reload(c).Status);
 
             Select(3);
             Run("miDelete_Click");
             Assert.Null(Reload(c));
-            Assert.Equal("000001,000002,000004", string.Join(",", Listed().Split(',').OrderBy(n => n)));
+            Assert.Equal("000001,000002,000004", Sorted());
+        }
+
+        /// <summary>
+        /// Runs a main-window command on certificate nr (0: none selected), lets fill type into
+        /// the editor it opens and saves there. Gives the certificate saved; an error dialog,
+        /// closed at once, fails the test.
+        /// </summary>
+        private Certificate SaveInEditor(int nr, string command, uint mode, Action<FrmWysiwygEditor> fill = null) {
+            if (nr > 0)
+                Select(nr);
+            Call(main, command);
+            FrmWysiwygEditor editor = Application.OpenForms.OfType<FrmWysiwygEditor>().Single();
+            Assert.Equal(mode, (uint)editor.Tag);
+            if (fill != null)
+                fill(editor);
+            Assert.Empty(Dialogs(() => Call(editor, "btnSave_Click")));
+            Assert.True(editor.IsDisposed);
+            return Reload(editor.currentAction.getModel());
+        }
+
+        [Fact]
+        public void TheEditorOpensInEachModeAndWhatItSavedIsListed() {
+            Numbering(arm, 100, true);
+            Certificate original = Save(1, CertificateStatus.issued, "Acme", "Соль");
+            ShowMain();
+
+            Certificate created = SaveInEditor(0, "miNew_Click", 0u, editor => {
+                foreach (string[] field in new[] { new[] { "tbSender", "Acme" }, new[] { "tbSenderAddress", "Minsk" },
+                        new[] { "tbDeclaratorFio", "Ivanov" }, new[] { "tbExpert", "Petrov" } })
+                    Type(editor.pages[0], field[0], field[1]);
+                Type(editor.pages[0].msList[0], "tbTitle", "Перец");
+            });
+            Assert.Equal(new object[] { Ref(2), 101, "Перец" }, new object[] { created.ReferenceNo, created.BlankNo, created.Items[0].Title });
+            Assert.Equal("000001,000002", Sorted());
+
+            Certificate edited = SaveInEditor(2, "miEdit_Click", 1u, editor => Type(editor.pages[0].msList[0], "tbTitle", "Перец чёрный"));
+            Assert.Equal("Перец чёрный", edited.Items[0].Title);
+            Certificate revised = SaveInEditor(1, "miRevise_Click", 2u, editor => Type(editor.pages[0].msList[0], "tbTitle", "Соль йодированная"));
+            Assert.Equal("Соль йодированная", revised.Items[0].Title);
+
+            // Saving in every mode but edit makes the saved blank number the last one used, here 1
+            Certificate duplicate = SaveInEditor(1, "miDuplicate_Click", 3u);
+            Assert.Equal(new object[] { Ref(3), 2, Ref(1), "Соль йодированная" },
+                new object[] { duplicate.ReferenceNo, duplicate.BlankNo, duplicate.DuplicateFor, duplicate.Items[0].Title });
+            Certificate replacement = SaveInEditor(1, "miReplace_Click", 0u, editor => Type(editor.pages[0].msList[0], "tbTitle", "Соль морская"));
+            Assert.Equal(new object[] { Ref(4), 3, (int)CertificateStatus.duplicated, "Соль морская" },
+                new object[] { replacement.ReferenceNo, replacement.BlankNo, replacement.Status, replacement.Items[0].Title });
+            Assert.Equal(new[] { Ref(3), Ref(4) }, new[] { Reload(original).HasDuplicate, Reload(original).ReplacedBy });
+            Assert.Equal("000001,000002,000003,000004", Sorted());
         }
 
         [Fact]
@@ -293,10 +285,10 @@ namespace JalvaTor.Brivaria_certificate.Tests {
 
             Run("miSync_Click");
             Assert.Equal(received + 1, ReceivedCount());
-            string package = File.ReadAllText(Directory.GetFiles(CertificateManagerTests.Received).Max());
-            Assert.Contains("referenceNo=\"" + CertificateManagerTests.Ref(1) + "\"", package);
-            Assert.Contains("referenceNo=\"" + CertificateManagerTests.Ref(2) + "\"", package);
-            Assert.DoesNotContain("referenceNo=\"" + CertificateManagerTests.Ref(3) + "\"", package);
+            string package = LastReceived();
+            Assert.Contains("referenceNo=\"" + Ref(1) + "\"", package);
+            Assert.Contains("referenceNo=\"" + Ref(2) + "\"", package);
+            Assert.DoesNotContain("referenceNo=\"" + Ref(3) + "\"", package);
             Assert.Equal(0, cm.GetUnsyncCount(arm));
             NHibernateSessionManager.Instance.CloseSession();
             Assert.Equal("коробка,мешок,ящик", string.Join(",", CodEManager.Instance.getList(null, new List<JalvaTor.Framework.util.Expression>(), null)
@@ -360,10 +352,6 @@ namespace JalvaTor.Brivaria_certificate.Tests {
                 dialog.Close();
             });
             return titles;
-        }
-
-        private static IEnumerable<Control> Descendants(Control control) {
-            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
         }
 
         [Fact]

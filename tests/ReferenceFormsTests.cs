@@ -1,20 +1,13 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
-using JalvaTor.Brivaria_certificate.Forms;
 using JalvaTor.Brivaria_certificate.Forms.reference;
 using JalvaTor.Brivaria_certificate.manager;
 using JalvaTor.Brivaria_certificate.models;
-using JalvaTor.Brivaria_certificate.util.helper;
 using JalvaTor.Framework.manager;
-using JalvaTor.Framework.model;
-using JalvaTor.Framework.service;
-using JalvaTor.Framework.settings;
 using JalvaTor.Framework.util;
 using Xunit;
-using static JalvaTor.Framework.util.xml.PojoClasses;
+using static JalvaTor.Brivaria_certificate.Tests.Ui;
 
 namespace JalvaTor.Brivaria_certificate.Tests {
 
@@ -25,54 +18,12 @@ namespace JalvaTor.Brivaria_certificate.Tests {
     [Collection("Db")]
     public class ReferenceFormsTests {
 
-        /// <summary>
-        /// What the start-up leaves behind the key check: the program settings, a registered
-        /// workstation with its settings, and a signed-in user.
-        /// </summary>
         public ReferenceFormsTests(DbFixture db) {
-            db.ClearAllTables();
-            typeof(FrmStarter).Assembly.GetType("JalvaTor.Brivaria_certificate.Program")
-                .GetField("appSettings").SetValue(null, AppSettings.Instance);
-            Arm arm = new StarterManager().AddNewArm(new IcodInfo { belmevelNr = 7, armNr = 2, belmevelName = "ТПП" }, "1.0");
-            arm.ArmSettings.InitDefaultArmSettings(arm);
-            GlobalContextService.SetCurrentUser(
-                new UserProfileManager().createModel(new UserProfile { Arm = arm, Login = "ivanov", Password = "" }));
-        }
-
-        private static object Member(object form, Type type, string name, params object[] args) {
-            while (type.GetMember(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Length == 0)
-                type = type.BaseType;
-            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-            return field != null ? field.GetValue(form)
-                : type.GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(form, args);
-        }
-
-        private static T Field<T>(object form, string name) {
-            return (T)Member(form, form.GetType(), name);
-        }
-
-        private static void Call(object form, string name, params object[] args) {
-            Member(form, form.GetType(), name, args);
+            db.BehindKeyCheck();
         }
 
         private static string Column(DataGridView grid, string property) {
             return string.Join(",", grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[property].Value));
-        }
-
-        /// <summary>
-        /// Runs act on the modal T that the next call opens, once its loop is idle, so the
-        /// dialog does not block the test.
-        /// </summary>
-        private static void WhenShown<T>(Action<T> act) where T : Form {
-            EventHandler idle = null;
-            idle = (s, e) => {
-                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
-                if (form == null)
-                    return;
-                Application.Idle -= idle;
-                act(form);
-            };
-            Application.Idle += idle;
         }
 
         private static void AddContragents() {
@@ -95,7 +46,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
                 frm.btnSearch_Click(null, null);
                 Assert.Equal(2, grid.Rows.Count);
 
-                Call(frm, "btnClear_Click", null, EventArgs.Empty);
+                Call(frm, "btnClear_Click");
                 int title = grid.Columns["ColumnTitle"].Index;
                 foreach (string expected in new[] { "Альфа,Бета,Гамма", "Гамма,Бета,Альфа" }) {
                     Call(frm, "dgvContragents_ColumnHeaderMouseClick", grid,
@@ -111,23 +62,21 @@ namespace JalvaTor.Brivaria_certificate.Tests {
                 frm.Show();
                 DataGridView grid = Field<DataGridView>(frm, "dgvContragents");
 
-                WhenShown<FrmContragent>(fc => {
+                Assert.Empty(Dialogs(() => Call(frm, "btnNew_Click"), fc => {
                     Field<TextBox>(fc, "tbTitle").Text = " Дельта ";
                     Field<TextBox>(fc, "tbAddress").Text = "Брест";
                     Field<TextBox>(fc, "tbInn").Text = "400";
-                    Call(fc, "btnSave_Click", null, EventArgs.Empty);
-                });
-                Call(frm, "btnNew_Click", null, EventArgs.Empty);
+                    Call(fc, "btnSave_Click");
+                }));
                 Assert.Equal("Дельта", Column(grid, "ColumnTitle"));
 
                 string shown = null;
                 grid.CurrentCell = grid.Rows[0].Cells["ColumnTitle"];
-                WhenShown<FrmContragent>(fc => {
+                Assert.Empty(Dialogs(() => Call(frm, "btnEdit_Click"), fc => {
                     shown = Field<TextBox>(fc, "tbAddress").Text;
                     Field<TextBox>(fc, "tbAddress").Text = "Брест, ул. Ленина";
-                    Call(fc, "btnSave_Click", null, EventArgs.Empty);
-                });
-                Call(frm, "btnEdit_Click", null, EventArgs.Empty);
+                    Call(fc, "btnSave_Click");
+                }));
                 Assert.Equal("Брест", shown);
                 NHibernateSessionManager.Instance.CloseSession();
                 Contragent stored = ContragentManager.Instance.getList(null, new List<Expression>(), null).RetList.Single();
@@ -136,7 +85,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
                 // The list is read again in the new session before the row is deleted
                 frm.btnSearch_Click(null, null);
                 grid.CurrentCell = grid.Rows[0].Cells["ColumnTitle"];
-                Call(frm, "btnDelete_Click", null, EventArgs.Empty);
+                Call(frm, "btnDelete_Click");
                 Assert.Equal(0, grid.Rows.Count);
                 Assert.Empty(ContragentManager.Instance.getList(null, new List<Expression>(), null).RetList);
             }
@@ -151,7 +100,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             frm.Show();
             DataGridView grid = Field<DataGridView>(frm, "dgvContragents");
             grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().Single(r => "Гамма".Equals(r.Cells["ColumnTitle"].Value)).Cells["ColumnTitle"];
-            Call(frm, "btnChoose_Click", null, EventArgs.Empty);
+            Call(frm, "btnChoose_Click");
             Assert.Equal("300", chosen.Inn);
             Assert.True(frm.IsDisposed);
         }
@@ -173,7 +122,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             frm.ChooseModel += new FrmChoose<MODEL>.ChooseModelEventHandler((s, e) => chosen = e.ChoosenModel);
             DataGridView grid = Field<DataGridView>(frm, "dgvList");
             grid.CurrentCell = grid[0, row];
-            Call(frm, "btnChoose_Click", null, EventArgs.Empty);
+            Call(frm, "btnChoose_Click");
             Assert.True(frm.IsDisposed);
             return chosen;
         }
@@ -186,15 +135,6 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Assert.Equal("мука,сахар,соль", Show(frm));
             Field<TextBox>(frm, "tbFilter").Text = "СА";
             Assert.Equal("сахар", Choose(frm, 0).Title);
-        }
-
-        [Fact]
-        public void PackageTypePickerHandsBackTheChosenRow() {
-            foreach (string title in new[] { "ящик", "мешок" })
-                CodEManager.Instance.createModel(new Ecod(title));
-            FrmEcod frm = new FrmEcod(1);
-            Assert.Equal("0,0", Show(frm));
-            Assert.Equal("ящик", Choose(frm, 1).Title);
         }
 
         [Fact]

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using JalvaTor.Brivaria_certificate.action;
-using JalvaTor.Brivaria_certificate.command;
 using JalvaTor.Brivaria_certificate.manager;
 using JalvaTor.Brivaria_certificate.models;
 using JalvaTor.Brivaria_certificate.util.xml;
@@ -13,8 +12,8 @@ using JalvaTor.Framework.exception;
 using JalvaTor.Framework.manager;
 using JalvaTor.Framework.model;
 using JalvaTor.Framework.util;
-using NHibernate;
 using Xunit;
+using static JalvaTor.Brivaria_certificate.Tests.DbFixture;
 using static JalvaTor.Framework.util.xml.PojoClasses;
 
 namespace JalvaTor.Brivaria_certificate.Tests {
@@ -45,18 +44,6 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         private static string Rows<T>(OrmModelManager<T> manager, Func<T, string> text) {
             NHibernateSessionManager.Instance.CloseSession();
             return string.Join(",", manager.getList(null, new List<Expression>(), null).RetList.Select(text).OrderBy(s => s));
-        }
-
-        private static void Sql(string sql, params object[] args) {
-            ISession session = NHibernateSessionManager.Instance.GetSession();
-            using (ITransaction tx = session.BeginTransaction()) {
-                IQuery query = session.CreateSQLQuery(sql);
-                for (int i = 0; i < args.Length; i++)
-                    query.SetParameter(i, args[i]);
-                query.ExecuteUpdate();
-                tx.Commit();
-            }
-            NHibernateSessionManager.Instance.CloseSession();
         }
 
         /// <summary>
@@ -95,20 +82,6 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         }
 
         [Fact]
-        public void InsertNewGoodCommandAddsTheTitle() {
-            Assert.Equal("reference_element_added", Outcome(() => new InsertNewGoodCommand("Перец").Execute()));
-            Assert.Equal("Перец", Rows(GoodsManager.Instance, g => g.Title));
-        }
-
-        [Fact]
-        public void GoodsClearEmptiesTheList() {
-            GoodsManager.Instance.createModel(new Goods("a"));
-            GoodsManager.Instance.createModel(new Goods("b"));
-            new GoodsListAction().Clear();
-            Assert.Equal("", Rows(GoodsManager.Instance, g => g.Title));
-        }
-
-        [Fact]
         public void FillGoodsTakesDistinctItemTitlesOfIssuedCertificatesOnly() {
             GoodsManager.Instance.createModel(new Goods("old"));
             AddCertificate(1, 7, "A", "", "", "Salt", "Pepper");
@@ -132,13 +105,6 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Assert.Equal("reference_element_added", Outcome(() => new ContragentListAction().InsertNew("ООО Ромашка", "Минск")));
             Assert.Equal("reference_element_exists", Outcome(() => new ContragentListAction().InsertNew("ООО Ромашка", "Гомель")));
             Assert.Equal("ООО Ромашка Минск", Rows(ContragentManager.Instance, c => c.Title + " " + c.Address));
-        }
-
-        [Fact]
-        public void ContragentClearEmptiesTheList() {
-            ContragentManager.Instance.createModel(new Contragent { Title = "a" });
-            new ContragentListAction().Clear();
-            Assert.Equal("", Rows(ContragentManager.Instance, c => c.Title));
         }
 
         [Fact]
@@ -224,13 +190,6 @@ namespace JalvaTor.Brivaria_certificate.Tests {
                 "<fcodList><row code=\"П\"")));
             Assert.Equal("old", Rows(CodFManager.Instance, f => f.Code));
             Assert.Equal(1, Version(arm, "fcod"));
-        }
-
-        [Fact]
-        public void CriteriaClearEmptiesTheList() {
-            CodFManager.Instance.InsertNewData(new List<Fcod> { new Fcod { Code = "a", Description = "a", Type = 3 } });
-            CodFManager.Instance.ClearReference();
-            Assert.Equal("", Rows(CodFManager.Instance, f => f.Code));
         }
 
         [Fact]

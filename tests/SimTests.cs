@@ -1,22 +1,16 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using JalvaTor.Brivaria_certificate.Forms;
 using JalvaTor.Brivaria_certificate.Forms.messages;
 using JalvaTor.Brivaria_certificate.Forms.WysiwygEditor;
 using JalvaTor.Brivaria_certificate.action;
 using JalvaTor.Brivaria_certificate.manager;
 using JalvaTor.Brivaria_certificate.models;
-using JalvaTor.Brivaria_certificate.util;
-using JalvaTor.Brivaria_certificate.util.helper;
 using JalvaTor.Framework.manager;
-using JalvaTor.Framework.model;
-using JalvaTor.Framework.service;
-using JalvaTor.Framework.settings;
 using Xunit;
-using static JalvaTor.Framework.util.xml.PojoClasses;
+using static JalvaTor.Brivaria_certificate.Tests.DbFixture;
+using static JalvaTor.Brivaria_certificate.Tests.Ui;
 
 namespace JalvaTor.Brivaria_certificate.Tests {
 
@@ -30,18 +24,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         private readonly FrmWysiwygEditor editor;
 
         public SimTests(DbFixture db) {
-            db.ClearAllTables();
-            typeof(FrmStarter).Assembly.GetType("JalvaTor.Brivaria_certificate.Program").GetField("appSettings")
-                .SetValue(null, AppSettings.Instance);
-            GlobalContextService.SetGlobalResourseManager(new GlobalResourceManager(new CultureInfo("ru-RU")));
-            Arm arm = new StarterManager().AddNewArm(new IcodInfo { belmevelNr = 7, armNr = 2, belmevelName = "ТПП" }, "1.0");
-            arm.ArmSettings.InitDefaultArmSettings(arm);
-            ArmSettingsHelper.ReferenceNrStart = 1;
-            ArmSettingsHelper.ReferenceNrEnd = 999;
-            ArmSettingsHelper.ReferBlankNr = true;
-            ArmManager.Instance.SaveArmSettings(arm);
-            GlobalContextService.SetCurrentUser(
-                new UserProfileManager().createModel(new UserProfile { Arm = arm, Login = "expert", Password = "" }));
+            Numbering(db.BehindKeyCheck(), 0, true);
             // A new certificate, as the main window opens it
             editor = new FrmWysiwygEditor(0, new Certificate()) { currentAction = new CertificateListAction() };
             editor.Show();
@@ -49,10 +32,6 @@ namespace JalvaTor.Brivaria_certificate.Tests {
 
         public void Dispose() {
             editor.Dispose();
-        }
-
-        private static T Field<T>(object form, string name) {
-            return (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
         }
 
         /// <summary>
@@ -83,7 +62,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             };
             Application.Idle += idle;
             try {
-                editor.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(editor, new object[] { null, EventArgs.Empty });
+                Call(editor, handler);
             } finally {
                 Application.Idle -= idle;
             }

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Reflection;
 using System.Resources;
@@ -8,6 +7,7 @@ using JalvaTor.Framework.manager;
 using JalvaTor.Framework.model;
 using JalvaTor.Framework.service;
 using Xunit;
+using static JalvaTor.Brivaria_certificate.Tests.Ui;
 using static JalvaTor.Framework.util.xml.PojoClasses;
 
 namespace JalvaTor.Brivaria_certificate.Tests {
@@ -19,14 +19,6 @@ namespace JalvaTor.Brivaria_certificate.Tests {
 
         public StarterTests(DbFixture db) {
             this.db = db;
-        }
-
-        private static T Field<T>(object form, string name) {
-            return (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-        }
-
-        private static void Call(object form, string name, params object[] args) {
-            form.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
         }
 
         /// <summary>
@@ -73,7 +65,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             FrmLogin frm = new FrmLogin(isHaveUsers);
             Field<TextBox>(frm, "tbLogin").Text = login;
             Field<TextBox>(frm, "tbPassword").Text = password;
-            Call(frm, "btnOk_Click", frm, EventArgs.Empty);
+            Call(frm, "btnOk_Click");
             return frm;
         }
 
@@ -94,7 +86,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
                 Assert.NotEqual(DialogResult.OK, frm.DialogResult);
                 Assert.Null(GlobalContextService.GetCurrentUser());
                 Field<TextBox>(frm, "tbPassword").Text = "secret";
-                Call(frm, "btnOk_Click", frm, EventArgs.Empty);
+                Call(frm, "btnOk_Click");
                 Assert.Equal(DialogResult.OK, frm.DialogResult);
             }
             Assert.Equal("ivanov", GlobalContextService.GetCurrentUser().Login);
