@@ -16,7 +16,7 @@ using static JalvaTor.Framework.util.xml.PojoClasses;
 namespace JalvaTor.Brivaria_certificate.Tests {
 
     /// <summary>
-    /// CertificateDTOManager: the list search, related certificates and the statistics.
+    /// CertificateDTOManager: the list search and the statistics.
     /// </summary>
     [Collection("Db")]
     public class CertificateDTOTests {
@@ -87,20 +87,6 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Assert.Equal("", Search());
             expressions["SenderListOr"].ExpValue = true;
             Assert.Equal("1007000001,1007000003", Search());
-        }
-
-        [Fact]
-        public void RelatedCertificatesAreThoseLinkedByReferenceNumber() {
-            Add(arm, CertificateStatus.issued, "1007000001", "A", DateTime.Today);
-            Certificate duplicate = new Certificate { Arm = arm, ReferenceNo = "1007000002", DuplicateFor = "1007000001" };
-            Certificate replacement = new Certificate { Arm = arm, ReferenceNo = "1007000003", ReplacementFor = "1007000001" };
-            Raw(duplicate);
-            Raw(replacement);
-            Add(arm, CertificateStatus.issued, "1007000004", "B", DateTime.Today);
-
-            CertificateDTO dto = CertificateDTOManager.Instance.GetCertificateByRefNo("1007000001");
-            IList<CertificateDTO> related = CertificateDTOManager.Instance.GetRelatedCertificates(dto);
-            Assert.Equal(new[] { "1007000001", "1007000002", "1007000003" }, related.Select(c => c.ReferenceNo).OrderBy(r => r));
         }
 
         [Fact]

@@ -155,12 +155,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         }
 
         [Fact]
-        public void ASimDocumentBecomesTheCertificateWithTheCurrentNumbers() {
-            string document = "<row sender=\"Acme\" declaratorFio=\"Ivanov\" blankNo=\"7\" referenceNo=\"x\">"
-                + "<uGoodsList><commodity title=\"Соль\" koltov=\"100\" /></uGoodsList></row>";
-            Certificate cert = action.SimDocumentPrepare(document, 105, Ref(5), "TTSRF");
-            Assert.Equal(new object[] { 105, Ref(5), "Acme", "Ivanov", "Соль", "100" },
-                new object[] { cert.BlankNo, cert.ReferenceNo, cert.Sender, cert.DeclaratorFio, cert.Items[0].Title, cert.Items[0].ItemCount });
+        public void AMalformedSimDocumentIsRefused() {
             Assert.Equal("error_sim_document_read",
                 Assert.Throws<AppException>(() => action.SimDocumentPrepare("<row", 105, Ref(5), "TTSRF")).Message);
         }

@@ -80,6 +80,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
 
         [Fact]
         public void NewCertificateWithThreeGoodsFlowsOntoPage2AndSavesWithItsNumbers() {
+            CodFManager.Instance.InsertNewData(new List<Fcod> { new Fcod { Code = "ДУБЛИКАТ", Description = "Дубликат", Type = 2 } });
             Certificate cert = new Certificate();
             Open(cert);
             Page1 page1 = (Page1)editor.pages[0];
@@ -89,6 +90,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Type(page1, "tbSenderAddress", "Минск, ул. Ленина, 1");
             Type(page1, "tbDeclaratorFio", "Петров П.П.");
             Type(page1, "tbExpert", "Сидоров С.С.");
+            Assert.Empty(Dialogs(() => Call(page1, "btnChooseServiceMark_Click"), Choose));
 
             Type(page1.msList[0], "tbItemOrder", "1");
             Type(page1.msList[0], "tbTitle", "Соль");
@@ -110,6 +112,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Assert.Equal(Ref(1), saved.ReferenceNo);
             Assert.Equal(1, saved.BlankNo);
             Assert.Equal("Сидоров С.С.", saved.Expert);
+            Assert.Equal("Дубликат", saved.SupportInfo);
             Assert.Equal(new[] { "Соль", Lines(1, 80), "Перец" }, saved.Items.Select(i => i.Title));
             Assert.Equal("10 т", saved.Items[0].ItemCount);
         }

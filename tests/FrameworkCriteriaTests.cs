@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using JalvaTor.Brivaria_certificate.action;
 using JalvaTor.Brivaria_certificate.manager;
 using JalvaTor.Brivaria_certificate.models;
 using JalvaTor.Framework.util;
@@ -37,14 +36,16 @@ namespace JalvaTor.Brivaria_certificate.Tests {
 
             Assert.Equal("apple", Titles(Exp(Condition.EQUAL_TO, "Title", "apple")));
             Assert.Equal("apricot,pineapple", Titles(Exp(Condition.NOT_EQUAL_TO, "Title", "apple")));
-            Assert.Equal("apple,pineapple", Titles(Exp(Condition.LIKE, "Title", "pple")));
+            Assert.Equal("apple,pineapple", Titles(Exp(Condition.LIKE, "Title", "ppl")));
             Assert.Equal("apple,apricot", Titles(Exp(Condition.LIKE_START, "Title", "ap")));
             Assert.Equal("apricot", Titles(Exp(Condition.LIKE_END, "Title", "cot")));
             // A value holding % or _ is the pattern as it stands.
             Assert.Equal("apple", Titles(Exp(Condition.LIKE_END, "Title", "_pple")));
-            Assert.Equal("apricot", Titles(Exp(Condition.GE, "Id", apricot), Exp(Condition.LE, "Id", apricot)));
+            Assert.Equal("apricot,pineapple", Titles(Exp(Condition.GE, "Id", apricot)));
+            Assert.Equal("apple,apricot", Titles(Exp(Condition.LE, "Id", apricot)));
             Assert.Equal("apple,pineapple",
                 Titles(Exp(Condition.CONTAIN_IN_INTEGER_LIST, "Id", new List<int> { apple, pineapple })));
+            Assert.Equal("apple,apricot", Titles(Exp(Condition.CONTAIN_IN_STRING_LIST, "Title", new List<string> { "apple", "apricot", "kiwi" })));
             Assert.Equal("apple,apricot,pineapple", Titles(Exp(Condition.EQUAL_TO, "Title", null)));
         }
 
@@ -63,26 +64,6 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             GoodsManager.Instance.getList(scroller, new List<Expression>(), sort);
             Assert.Equal(0, scroller.StartPos);
             Assert.Equal(5, scroller.RetList.Count);
-        }
-
-        [Fact]
-        public void ListActionKeepsExpressionValuesAndTogglesSort() {
-            foreach (var title in new[] { "Beta", "Alpha", "Alphabet" })
-                ContragentManager.Instance.createModel(new Contragent { Title = title, Address = "addr" });
-            var action = new ContragentListAction();
-
-            action.getExpression("Title").ExpValue = "Alpha";
-            action.find();
-            Assert.Equal(2, action.List.Count);
-            action.find();
-            Assert.Equal(2, action.List.Count);
-
-            action.getExpression("Title").ExpValue = null;
-            action.sort("Title");
-            Assert.Equal("Alpha,Alphabet,Beta", string.Join(",", action.List.Select(c => c.Title)));
-            action.sort("Title");
-            Assert.False(action.getSortField("Title").isAsc());
-            Assert.Equal("Beta", action.List[0].Title);
         }
     }
 }

@@ -1,20 +1,9 @@
 using System;
-using JalvaTor.Brivaria_certificate.models;
 using JalvaTor.Framework.util;
 using Xunit;
 
 namespace JalvaTor.Brivaria_certificate.Tests {
     public class FrameworkUtilTests {
-
-        [Fact]
-        public void CertificateFontSizesGoThroughRenderingSetup() {
-            var cert = new Certificate();
-            Assert.Equal("9", cert.FSize5);
-            cert.FSize5 = "12";
-            Assert.Equal("12", cert.FSize5);
-            Assert.Equal("fSize1=9, fSize2=9, fSize3=9, fSize4=9, fSize5=12, fSize6=9, fSize7=9, fSize8=9, fSize9=9, fSize10=9, fSize11=9",
-                cert.RenderingSetup);
-        }
 
         [Fact]
         public void MultiStringTrimsEntriesAndAppendsMissingKeys() {

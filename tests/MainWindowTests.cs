@@ -124,6 +124,22 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         }
 
         [Fact]
+        public void RelatedShowsTheSelectedCertificateWithItsDuplicateAndReplacement() {
+            Save(1, CertificateStatus.issued, "Acme");
+            Certificate duplicate = NewCert(arm, 2);
+            duplicate.DuplicateFor = Ref(1);
+            cm.createModel(duplicate);
+            Certificate replacement = NewCert(arm, 3);
+            replacement.ReplacementFor = Ref(1);
+            cm.createModel(replacement);
+            Save(4, CertificateStatus.issued, "Beta");
+            ShowMain();
+            Select(1);
+            Run("miRelated_Click");
+            Assert.Equal("000001,000002,000003", Sorted());
+        }
+
+        [Fact]
         public void SearchNarrowsTheList() {
             Certificate a = Save(1, CertificateStatus.PROJECT, "Acme", "Sea salt", "Pepper");
             Certificate b = Save(2, CertificateStatus.issued, "Beta", "Sugar");
@@ -297,6 +313,15 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         }
 
         [Fact]
+        public void ClosingWithUnsyncedCertificatesWarns() {
+            ShowMain();
+            FormClosingEventArgs closing = new FormClosingEventArgs(CloseReason.UserClosing, false);
+            Assert.Empty(Dialogs(() => Call(main, "FrmCertificates_FormClosing", main, closing)));
+            Save(1, CertificateStatus.issued, "Acme");
+            Assert.Equal("Предупреждение: OK", Dialogs(() => Call(main, "FrmCertificates_FormClosing", main, closing)).Single());
+        }
+
+        [Fact]
         public void StatisticsShowTheCountsPerStatus() {
             Save(1, CertificateStatus.issued, "Acme");
             Save(2, CertificateStatus.issued, "Acme");
@@ -340,7 +365,8 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Assert.True(ArmSettingsHelper.CreateArchWhenStart);
             Assert.True(ArmSettingsHelper.CreateArchWhenFinished);
         }
-            /// <summary>
+
+        /// <summary>
         /// Opens a reference list from its menu handler and gives the titles it shows.
         /// </summary>
         private string ShownReference(string handler) {

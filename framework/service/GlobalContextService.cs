@@ -6,38 +6,35 @@ using JalvaTor.Framework.util;
 namespace JalvaTor.Framework.service
 {
     /// <summary>
-    /// What the running program shares: its assembly, resources, database, workstation and user.
-    /// Each value is null until it is set.
+    /// What the running program shares: its resources, workstation and user. Each value is null
+    /// until it is set.
     /// </summary>
     public static class GlobalContextService
     {
-        private static string assemblyName;
-        private static Assembly assembly;
         private static IGlobalResourceManager globalResourceManager;
-        private static string dbmsExePath;
-        private static string aliasLdb;
-        private static NHibernateSessionManager sessionManager;
         private static Arm currentArm;
         private static UserProfile currentUser;
 
+        // The start-up announces its assembly, the database server's executable, the alias of
+        // aliases.conf and the session manager; nothing reads them back, so they are not kept.
         public static void SetAssemblyName(string name)
         {
-            assemblyName = name;
-        }
-
-        public static string GetAssemblyName()
-        {
-            return assemblyName;
         }
 
         public static void SetAssembly(Assembly value)
         {
-            assembly = value;
         }
 
-        public static Assembly GetAssembly()
+        public static void SetDBMSExePath(string path)
         {
-            return assembly;
+        }
+
+        public static void SetAliasLdb(string alias)
+        {
+        }
+
+        public static void SetNHibernateSessionManager(NHibernateSessionManager manager)
+        {
         }
 
         public static void SetGlobalResourseManager(IGlobalResourceManager manager)
@@ -48,42 +45,6 @@ namespace JalvaTor.Framework.service
         public static IGlobalResourceManager GetGlobalResourseManager()
         {
             return globalResourceManager;
-        }
-
-        /// <summary>
-        /// The database server's executable.
-        /// </summary>
-        public static void SetDBMSExePath(string path)
-        {
-            dbmsExePath = path;
-        }
-
-        public static string GetDBMSExePath()
-        {
-            return dbmsExePath;
-        }
-
-        /// <summary>
-        /// The database file the alias of aliases.conf points at.
-        /// </summary>
-        public static void SetAliasLdb(string alias)
-        {
-            aliasLdb = alias;
-        }
-
-        public static string GetAliasLdb()
-        {
-            return aliasLdb;
-        }
-
-        public static void SetNHibernateSessionManager(NHibernateSessionManager manager)
-        {
-            sessionManager = manager;
-        }
-
-        public static NHibernateSessionManager GetNHibernateSessionManager()
-        {
-            return sessionManager;
         }
 
         public static void SetCurrentArm(Arm arm)

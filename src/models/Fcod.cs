@@ -1,7 +1,5 @@
 using NHibernate.Mapping.Attributes;
 using JalvaTor.Framework.model;
-using JalvaTor.Framework.util.attribute;
-using JalvaTor.Framework.util.enumeration;
 
 namespace JalvaTor.Brivaria_certificate.models
 {
@@ -38,10 +36,6 @@ namespace JalvaTor.Brivaria_certificate.models
             set { description = value; }
         }
 
-        /// <summary>
-        /// The pickers list the rows of one type only.
-        /// </summary>
-        [CriterionElement(value = Condition.EQUALS)]
         [Property(0, Column = "TYPE")]
         public virtual uint Type
         {

@@ -10,16 +10,14 @@ namespace NHibernate.Mapping.Attributes
     public enum FetchMode { Join }
 
     /// <summary>
-    /// Maps a class to a table; NameType is the mapped class (the attributed one when unset).
+    /// Maps a class (NameType) to a table.
     /// </summary>
     [AttributeUsage(AttributeTargets.Class)]
     public class ClassAttribute : Attribute
     {
-        internal bool? lazy;
-
         public string Table { get; set; }
         public Type NameType { get; set; }
-        public bool Lazy { get { return lazy.GetValueOrDefault(true); } set { lazy = value; } }
+        public bool Lazy { get; set; }
     }
 
     /// <summary>
@@ -48,7 +46,7 @@ namespace NHibernate.Mapping.Attributes
         // Full assembly-qualified names, so that classes of several assemblies map.
         internal static string TypeName(Type type)
         {
-            return type == null ? null : type.AssemblyQualifiedName;
+            return type.AssemblyQualifiedName;
         }
     }
 
@@ -122,21 +120,19 @@ namespace NHibernate.Mapping.Attributes
     [AttributeUsage(AttributeTargets.Property)]
     public class BagAttribute : BaseAttribute
     {
-        private CollectionLazy? lazy;
-
         public BagAttribute() : base(0) { }
 
         public bool Generic { get; set; }
         public string Cascade { get; set; }
         public bool Inverse { get; set; }
-        public CollectionLazy Lazy { get { return lazy.GetValueOrDefault(); } set { lazy = value; } }
+        public CollectionLazy Lazy { get; set; }
         public string OrderBy { get; set; }
 
         internal override XElement ToXml(string memberName)
         {
             return new XElement(Ns + "bag", Attr("name", memberName), Attr("generic", Generic ? (object)true : null),
                 Attr("cascade", Cascade), Attr("inverse", Inverse ? (object)true : null),
-                Attr("lazy", lazy == null ? null : lazy.ToString().ToLowerInvariant()), Attr("order-by", OrderBy));
+                Attr("lazy", Lazy.ToString().ToLowerInvariant()), Attr("order-by", OrderBy));
         }
     }
 

@@ -19,8 +19,8 @@ namespace NHibernate.Mapping.Attributes
         {
             ClassAttribute cls = (ClassAttribute)Attribute.GetCustomAttribute(type, typeof(ClassAttribute), false);
             XElement classXml = new XElement(BaseAttribute.Ns + "class",
-                BaseAttribute.Attr("name", BaseAttribute.TypeName(cls.NameType ?? type)),
-                BaseAttribute.Attr("table", cls.Table), BaseAttribute.Attr("lazy", cls.lazy));
+                BaseAttribute.Attr("name", BaseAttribute.TypeName(cls.NameType)),
+                BaseAttribute.Attr("table", cls.Table), BaseAttribute.Attr("lazy", cls.Lazy));
 
             var members = type.GetProperties()
                 .Select(p => new { p.Name, attrs = Attribute.GetCustomAttributes(p, typeof(BaseAttribute)).Cast<BaseAttribute>().OrderBy(a => a.Position).ToList() })

@@ -3,8 +3,8 @@
 // CentralOfficeUrl key in the program's app.config:
 //   POST certificates       a certificate package; a well-formed one is kept in received/ and
 //                           answered with its change number, a malformed one is refused (400);
-//   GET  reference/<name>   the reference file reference/<name>.<version>.xml (ecod = package
-//                           types, fcod = criteria), its version in the X-Version header.
+//   GET  reference/<name>   the newest reference file reference/<name>.<version>.xml (ecod =
+//                           package types, fcod = criteria), its version in the X-Version header.
 // Run: mono CentralOffice.exe <app.config of the program> <this folder>
 using System;
 using System.IO;
@@ -53,13 +53,13 @@ namespace CentralOffice {
                 Reply(context, 200, changeId.ToString(), null);
             } else if (context.Request.HttpMethod == "GET" && path.StartsWith("reference/")) {
                 string name = path.Substring("reference/".Length);
-                string file = Directory.GetFiles(Path.Combine(folder, "reference"), name + ".*.xml").FirstOrDefault();
-                if (file == null) {
+                string version = Directory.GetFiles(Path.Combine(folder, "reference"), name + ".*.xml")
+                        .Select(f => Path.GetFileNameWithoutExtension(f).Substring(name.Length + 1)).OrderBy(v => int.Parse(v)).LastOrDefault();
+                if (version == null) {
                     Reply(context, 404, "no reference file " + name, null);
                     return;
                 }
-                string version = Path.GetFileNameWithoutExtension(file).Substring(name.Length + 1);
-                Reply(context, 200, File.ReadAllText(file, Encoding.UTF8), version);
+                Reply(context, 200, File.ReadAllText(Path.Combine(folder, "reference", name + "." + version + ".xml"), Encoding.UTF8), version);
             } else {
                 Reply(context, 404, "unknown request " + path, null);
             }

@@ -1,10 +1,10 @@
 // Stand-in for SIM, the service that the certificate editor downloads a prepared document from
 // (FrmSimConnection). A small HTTP service on 127.0.0.1 at the address of the SimUrl key in the
-// program's app.config, or at an address given instead of the app.config:
+// program's app.config:
 //   GET documents        the ids of the documents kept in documents/, one a line;
 //   GET document/<id>    the document documents/<id>.xml, a certificate "row" element as the
 //                        program exchanges certificates (404 for an unknown id).
-// Run: mono Sim.exe <app.config of the program | address> <this folder>
+// Run: mono Sim.exe <app.config of the program> <this folder>
 using System;
 using System.IO;
 using System.Linq;
@@ -15,7 +15,7 @@ using System.Xml.Linq;
 namespace Sim {
     static class Program {
         static void Main(string[] args) {
-            string url = args[0].StartsWith("http") ? args[0] : XDocument.Load(args[0]).Descendants("add")
+            string url = XDocument.Load(args[0]).Descendants("add")
                     .First(a => (string)a.Attribute("key") == "SimUrl").Attribute("value").Value;
             string documents = Path.Combine(args[1], "documents");
             HttpListener listener = new HttpListener();

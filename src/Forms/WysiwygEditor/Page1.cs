@@ -52,7 +52,7 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor
             this.tbSenderAddress = AddField("Адрес грузоотправителя", new TextBox() { Multiline = true }, FIELD_WIDTH, 48, "SenderAddress");
             this.tbBlankNo = AddField("Бланк №", new TextBox(), 160, 22, "BlankNo");
             // A duplicate goes on a new blank, so its number stays editable in mode 3.
-            this.tbBlankNo.Enabled = (uint)Tag <= 3;
+            this.tbBlankNo.Enabled = true;
             this.tbReferenceNo = AddField("Регистрационный №", new TextBox(), 160, 22, "ReferenceNo");
             this.dtpDeclaration = AddField("Дата заявления", new DateTimePicker() { Format = DateTimePickerFormat.Short }, 160, 22, "Declaration");
             this.dtpIssued = AddField("Дата выдачи", new DateTimePicker() { Format = DateTimePickerFormat.Short }, 160, 22, "Issued");

@@ -510,6 +510,7 @@ namespace JalvaTor.Brivaria_certificate.Forms.controls
         {
             try
             {
+                // ContainsText, as Mono's GetDataObject gives null for an empty clipboard.
                 if (Clipboard.ContainsText())
                 {
                     //Необходимо сохранить содержимое буфера обмена, так как оно будет изменено 
@@ -1119,7 +1120,7 @@ namespace JalvaTor.Brivaria_certificate.Forms.controls
         private void pasteToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // Pasting is done only when the clipboard holds text.
-            if (Clipboard.GetDataObject().GetDataPresent(DataFormats.Text))
+            if (Clipboard.ContainsText())
             {
                 Control ctrl = ((ContextMenuStrip)((ToolStripMenuItem)sender).Owner).SourceControl;
                 if (ctrl is TextBoxBase)
