@@ -91,6 +91,11 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Type(page1, "tbDeclaratorFio", "Петров П.П.");
             Type(page1, "tbExpert", "Сидоров С.С.");
             Assert.Empty(Dialogs(() => Call(page1, "btnChooseServiceMark_Click"), Choose));
+            // An expertise typed into the grid's new row, the row then left
+            DataGridView expertise = Field<DataGridView>(page1, "dgvExpertise");
+            TypeCell(expertise, 0, "01.02.2024");
+            TypeCell(expertise, 1, "Э-17");
+            expertise.CurrentCell = expertise.Rows[expertise.NewRowIndex].Cells[0];
 
             Type(page1.msList[0], "tbItemOrder", "1");
             Type(page1.msList[0], "tbTitle", "Соль");
@@ -115,6 +120,18 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Assert.Equal("Дубликат", saved.SupportInfo);
             Assert.Equal(new[] { "Соль", Lines(1, 80), "Перец" }, saved.Items.Select(i => i.Title));
             Assert.Equal("10 т", saved.Items[0].ItemCount);
+            Assert.Equal("Э-17", saved.Expertises.Single().Enumber);
+            Assert.Equal(new DateTime(2024, 2, 1), saved.Expertises[0].Edate);
+        }
+
+        /// <summary>
+        /// Types text into a cell of the grid's first row (the new row of an empty grid), as a user
+        /// selects the cell and types.
+        /// </summary>
+        private static void TypeCell(DataGridView grid, int column, string text) {
+            grid.CurrentCell = grid.Rows[0].Cells[column];
+            grid.BeginEdit(true);
+            grid.EditingControl.Text = text;
         }
 
         [Fact]

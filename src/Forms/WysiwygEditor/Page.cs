@@ -280,7 +280,7 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor
         public void DeleteMacroString(bool keepItem, MacroString ms)
         {
             CertificateItem item = (CertificateItem)ms.bsCertificateItem.DataSource;
-            if (!keepItem && item.Parent.SubItems.Count > 1)
+            if (!keepItem)
             {
                 item.Parent.SubItems.Remove(item);
             }

@@ -36,7 +36,6 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor
         private TextBox tbSupportInfo;
         private Button btnChooseServiceMark;
         private DataGridView dgvExpertise;
-        private BindingList<Expertise> expertises;
         private int fieldTop = PAGE_MARGIN;
 
         public Page1(uint formMode, Certificate certificate, int pageNr, FrmWysiwygEditor editor)
@@ -63,13 +62,16 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor
             this.btnChooseServiceMark.Click += new EventHandler(this.btnChooseServiceMark_Click);
             this.Controls.Add(this.btnChooseServiceMark);
             // 
-            // dgvExpertise: the expertises, date and number
+            // dgvExpertise: the expertises, date and number, each row holding its expertise in Tag.
+            // Unbound: Mono's grid cannot add a row the user types to a bound list.
             // 
-            this.dgvExpertise = AddField("Экспертизы", new DataGridView() { AutoGenerateColumns = false, RowHeadersWidth = 25 }, FIELD_WIDTH, 110, null);
-            this.dgvExpertise.Columns.Add(new DataGridViewTextBoxColumn() { DataPropertyName = "Edate", HeaderText = "Дата", Width = 120 });
-            this.dgvExpertise.Columns.Add(new DataGridViewTextBoxColumn() { DataPropertyName = "Enumber", HeaderText = "Номер", Width = 300 });
-            this.expertises = new BindingList<Expertise>(certificate.Expertises.ToList());
-            this.dgvExpertise.DataSource = this.expertises;
+            this.dgvExpertise = AddField("Экспертизы", new DataGridView() { RowHeadersWidth = 25 }, FIELD_WIDTH, 110, null);
+            this.dgvExpertise.Columns.Add(new DataGridViewTextBoxColumn() { HeaderText = "Дата", Width = 120, ValueType = typeof(DateTime), DefaultCellStyle = { Format = "d" } });
+            this.dgvExpertise.Columns.Add(new DataGridViewTextBoxColumn() { HeaderText = "Номер", Width = 300 });
+            foreach (Expertise expertise in certificate.Expertises)
+            {
+                this.dgvExpertise.Rows[this.dgvExpertise.Rows.Add(expertise.Edate, expertise.Enumber)].Tag = expertise;
+            }
         }
 
         /// <summary>
@@ -112,7 +114,22 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor
         /// </summary>
         public override IList<Expertise> GetExpertiseList()
         {
-            return expertises.Where(ex => ex.Edate != null || !string.IsNullOrEmpty(ex.Enumber)).ToList();
+            dgvExpertise.EndEdit();
+            return dgvExpertise.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(ToExpertise)
+                .Where(ex => ex.Edate != null || !string.IsNullOrEmpty(ex.Enumber)).ToList();
+        }
+
+        /// <summary>
+        /// The row's expertise (a new one for a row the user added) with the row's date and number.
+        /// A cell holds the text typed (Mono) or the parsed date, an empty one null or DBNull.
+        /// </summary>
+        private static Expertise ToExpertise(DataGridViewRow row)
+        {
+            Expertise expertise = (Expertise)row.Tag ?? new Expertise();
+            object date = row.Cells[0].Value;
+            expertise.Edate = Convert.ToString(date) == "" ? (DateTime?)null : Convert.ToDateTime(date);
+            expertise.Enumber = Convert.ToString(row.Cells[1].Value);
+            return expertise;
         }
 
         /// <summary>
