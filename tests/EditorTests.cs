@@ -101,6 +101,8 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Type(page1.msList[0], "tbTitle", "Соль");
             Type(page1.msList[0], "tbItemCount", "10 т");
             Call(page1.msList[0], "mi_ms_add_Click");
+            // The added row is laid out at once
+            Assert.NotEqual(0, Field<Control>(page1.msList[1], "tbTitle").Left);
             Type(page1.msList[1], "tbTitle", Lines(1, 80));
             Call(page1.msList[0], "mi_ms_add_Click");
             Type(editor.pages[1].msList[1], "tbTitle", "Перец");

@@ -92,6 +92,21 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         }
 
         [Fact]
+        public void DeletingTheLastRowLeavesTheShorterListShown() {
+            AddContragents();
+            using (FrmContragents frm = new FrmContragents(0) { Tag = 0u }) {
+                frm.Show();
+                DataGridView grid = Field<DataGridView>(frm, "dgvContragents");
+                grid.CurrentCell = grid.Rows[2].Cells["ColumnAddress"];
+                string deleted = (string)grid.Rows[2].Cells["ColumnTitle"].Value;
+                Call(frm, "btnDelete_Click");
+                Assert.True(frm.Visible);
+                Assert.Equal(2, grid.Rows.Count);
+                Assert.DoesNotContain(deleted, Column(grid, "ColumnTitle"));
+            }
+        }
+
+        [Fact]
         public void ContragentsPickerHandsBackTheChosenRow() {
             AddContragents();
             FrmContragents frm = new FrmContragents(1);

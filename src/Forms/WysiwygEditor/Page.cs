@@ -152,6 +152,8 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor
             MacroString ms = NewMacroString(item);
             msList.Add(ms);
             RenderedTable();
+            // A row added to a page already shown is laid out here; Show lays out the others
+            ms.tlpMain.PerformLayout();
             FitMacroString(ms);
         }
 

@@ -161,7 +161,9 @@ namespace JalvaTor.Brivaria_certificate.Forms.reference
             // выполняем действие 
             currentAction.find();
             // Rebinds to whatever list the action holds after find. ResetBindings(false) refreshes
-            // values without a schema change.
+            // values without a schema change. Mono's grid keeps the old position on rebinding, so
+            // the position must fit the new list first.
+            bsContragents.Position = Math.Min(bsContragents.Position, currentAction.List.Count - 1);
             bsContragents.DataSource = currentAction.List;
             bsContragents.ResetBindings(false);
 		}
