@@ -31,7 +31,7 @@ until svc "$PW" info_server_version >/dev/null 2>&1; do
     sleep 1
 done
 
-# The alias of the fixed connection string, and a path user firebird can reach
+# The alias of the connection string (src/app.config), and a path user firebird can reach
 CONF=/etc/firebird/3.0/databases.conf
 sed -i '/^TTSRFdb[ =]/d' $CONF
 echo "TTSRFdb = $DB" >> $CONF

@@ -89,6 +89,7 @@ namespace JalvaTor.Brivaria_certificate
             if (key != null)
             {
                 key.SetValue("Version", GetArmVersion());
+                key.Close();
             }
         }
 
@@ -158,6 +159,7 @@ namespace JalvaTor.Brivaria_certificate
                 return;
             }
             var path = (string)key.GetValue("DefaultInstance");
+            key.Close();
             if (string.IsNullOrEmpty(path))
             {
                 return;
@@ -175,7 +177,7 @@ namespace JalvaTor.Brivaria_certificate
             {
                 return;
             }
-            string[] lines = File.ReadAllLines(file.FullName);
+            string[] lines = File.ReadAllLines(file.FullName, Encoding.GetEncoding(1251));
             List<string> list = new List<string>();
             bool aliasExists = false;
 
@@ -204,7 +206,7 @@ namespace JalvaTor.Brivaria_certificate
             {
                 lines = new string[list.Count];
                 list.CopyTo(lines);
-                // Code page 1251 is used when writing the file back.
+                // The file is written back in code page 1251, the one it was read in.
                 File.WriteAllLines(file.FullName, lines, Encoding.GetEncoding(1251));
             }
         }

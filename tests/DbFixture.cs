@@ -26,7 +26,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
     /// <summary>
     /// Shared setup of the database tests: the session factory is built once per run exactly as
     /// the program builds it (FrmStarter.AddHibernateClass, reached past the key-file check on an
-    /// uninitialized FrmStarter), against the TTSRFdb alias of its fixed connection string; the
+    /// uninitialized FrmStarter), against the TTSRFdb alias of its connection string in app.config; the
     /// state the start-up leaves behind the key check, and the certificates and rows the tests save.
     /// </summary>
     public class DbFixture {

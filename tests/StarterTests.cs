@@ -1,11 +1,14 @@
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Resources;
+using System.Text;
 using System.Windows.Forms;
 using JalvaTor.Brivaria_certificate.Forms;
 using JalvaTor.Framework.manager;
 using JalvaTor.Framework.model;
 using JalvaTor.Framework.service;
+using Microsoft.Win32;
 using Xunit;
 using static JalvaTor.Brivaria_certificate.Tests.Ui;
 using static JalvaTor.Framework.util.xml.PojoClasses;
@@ -59,6 +62,30 @@ namespace JalvaTor.Brivaria_certificate.Tests {
                 if (madeDir)
                     Directory.Delete(dir);
             }
+        }
+
+        [Fact]
+        public void AliasFileKeepsItsOtherLinesWhenTheAliasIsSet() {
+            // Program.changeAlias on an aliases.conf in code page 1251, in a folder the Firebird
+            // instance value points at for the time of the test.
+            Encoding cp1251 = Encoding.GetEncoding(1251);
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()) + "/";
+            Directory.CreateDirectory(dir);
+            File.WriteAllLines(dir + "aliases.conf", new[] { "# Базы данных", "TTSRFdb = /данные/DBTTS.FDB" }, cp1251);
+            string[] lines;
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Firebird Project\Firebird Server\Instances")) {
+                object instance = key.GetValue("DefaultInstance");
+                try {
+                    key.SetValue("DefaultInstance", dir);
+                    typeof(FrmStarter).Assembly.GetType("JalvaTor.Brivaria_certificate.Program").GetMethod("changeAlias").Invoke(null, null);
+                    lines = File.ReadAllLines(dir + "aliases.conf", cp1251);
+                } finally {
+                    key.SetValue("DefaultInstance", instance);
+                    Directory.Delete(dir, true);
+                }
+            }
+            Assert.Equal(new[] { "# Базы данных", "TTSRFdb = /данные/DBTTS.FDB" }, lines.Take(2));
+            Assert.StartsWith("TTSdb = ", lines[2]);
         }
 
         private static FrmLogin Login(bool isHaveUsers, string login, string password) {

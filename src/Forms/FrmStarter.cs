@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data;
 using System.Drawing;
 using System.IO;
@@ -32,8 +33,8 @@ namespace JalvaTor.Brivaria_certificate.Forms
     /// </summary>
     public partial class FrmStarter : Form
     {
-        private const string connectionString = "Server=localhost;Database=" +
-        "localhost:TTSRFdb;User=SYSDBA;Password=<password>; charset=UTF8";
+        private static readonly string connectionString =
+        ConfigurationManager.ConnectionStrings["TTSRFdb"].ConnectionString;
 
         private readonly new ResourceManager localRm;
 
@@ -227,6 +228,7 @@ namespace JalvaTor.Brivaria_certificate.Forms
             // A value that is not a string throws here, and CheckAppication reports it as a
             // database check error.
             string firebird_path = (string)key.GetValue("DefaultInstance");
+            key.Close();
             if (String.IsNullOrEmpty(firebird_path))
             {
                 this.PrintCriticalError(
@@ -272,6 +274,7 @@ namespace JalvaTor.Brivaria_certificate.Forms
                     string[] aliasArray = line.Split('=');
                     if (aliasArray.Length < 2)
                     {
+                        sr.Close();
                         this.PrintCriticalError(
                             localRm.GetString("label_app_firebird_aliascfg_notfound")
                             + Environment.NewLine);

@@ -47,9 +47,9 @@ namespace JalvaTor.Brivaria_certificate.util.helper
             {
                 arm.ArmSettings.SetBool("CreateArchWhenFinished", false);
             }
-            if (arm.ArmSettings.GetBool("ReferBlankNr"))
+            if (!arm.ArmSettings.GetBool("ReferBlankNr"))
             {
-                arm.ArmSettings.SetBool("ReferBlankNr", true);
+                arm.ArmSettings.SetBool("ReferBlankNr", false);
             }
             if (arm.ArmSettings.GetInt("LastBlankNr") == 0)
             {

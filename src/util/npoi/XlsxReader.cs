@@ -20,10 +20,12 @@ namespace JalvaTor.Brivaria_certificate.util.npoi
             {
                 throw new FileNotFoundException(file.FullName);
             }
-            // The stream opens with default sharing and stays open for the reader's lifetime; it
-            // is not disposed here. Only the first sheet is selected.
-            var stream = new FileStream(file.FullName, FileMode.Open);
-            book = new XSSFWorkbook(stream);
+            // The whole workbook is read here, so the file is closed again at once. Only the
+            // first sheet is selected.
+            using (var stream = new FileStream(file.FullName, FileMode.Open, FileAccess.Read))
+            {
+                book = new XSSFWorkbook(stream);
+            }
             sheet = book.GetSheetAt(0);
             sheetIndex = 0;
         }

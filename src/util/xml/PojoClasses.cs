@@ -155,6 +155,7 @@ namespace JalvaTor.Brivaria_certificate.util.xml {
                     {
                         this.netVersion += name +" ";
                     }
+                    key.Close();
                     this.netVersion = this.netVersion.Trim();
                     if (this.netVersion.Length > 128)
                     {
