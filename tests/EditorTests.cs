@@ -150,6 +150,20 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         }
 
         [Fact]
+        public void ARowLeftWithoutItsTitleOnPage2StillPassesItsOverflowOn() {
+            Certificate cert = WithGoods("Соль", Lines(1, 54));
+            cert.Items[1].Documents = Lines(1, 80);
+            Open(cert);
+            Type(editor.pages[0].msList[1], "tbDocument", Lines(1, 40));
+            // The title's last two lines come back from page 2, and its box there is emptied.
+            Type(editor.pages[0].msList[1], "tbTitle", Lines(1, 40));
+            Assert.Equal("Соль,Строка 1|", Layout());
+            MacroString row = editor.pages[1].msList[0];
+            Type(row, "tbDocument", Item(row).Documents + "\n" + Lines(100, 200));
+            Assert.Equal(3, editor.pages.Count);
+        }
+
+        [Fact]
         public void SavingWithTheExpertEmptyShowsTheErrorAndLeavesTheEditorOpen() {
             Certificate cert = WithGoods("Соль");
             cert.Expert = null;

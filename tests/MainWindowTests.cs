@@ -198,7 +198,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         }
 
         [Fact]
-        public void AnEmptyBlankNumberSearchesWithoutABlankFilter() {
+        public void AnEmptyBlankNumberSearchesWithoutABlankFilterAndAGapInItIsRefused() {
             Save(1, CertificateStatus.PROJECT, "Acme");
             Save(2, CertificateStatus.PROJECT, "Acme");
             ShowMain();
@@ -209,6 +209,20 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Search(s => Field<MaskedTextBox>(s, "tbBlankNo").Text = "");
             Assert.Null(main.ActionForSearch.getExpression("BlankNo").ExpValue);
             Assert.Equal("000002,000001", Listed());
+
+            // A place left out between the digits: the message, and the dialog stays open.
+            bool open = false;
+            List<string> shown = null;
+            Run("miSearch_Click", dialog => {
+                Field<MaskedTextBox>(dialog, "tbBlankNo").Text = "1 2";
+                Field<TextBox>(dialog, "tbExpert").Text = "Ivanov";
+                shown = Dialogs(() => Field<Button>(dialog, "btnOk").PerformClick());
+                open = dialog.Visible;
+                dialog.Close();
+            });
+            Assert.True(open);
+            Assert.Contains("Номер бланка должен быть числом", shown.Single());
+            Assert.Null(main.ActionForSearch.getExpression("Expert").ExpValue);
         }
 
         [Fact]

@@ -81,8 +81,12 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor {
         }
 
         private void InitPages(uint formMode, Certificate certificate) {
+            // A reload builds the pages again, so the handlers are taken off before they are added.
+            mainPanel.ScrollMouseWheel -= mainPanel_ScrollMouseWheel;
             mainPanel.ScrollMouseWheel += mainPanel_ScrollMouseWheel;
+            mainPanel.ScrollVertical -= mainPanel_ScrollVertical;
             mainPanel.ScrollVertical += mainPanel_ScrollVertical;
+            mainPanel.ScrollHorizontal -= new ScrollEventHandler(OnScrollHorizontal);
             mainPanel.ScrollHorizontal += new ScrollEventHandler(OnScrollHorizontal);
 
             // currentAction is never set in this form, so the caller must assign it before the
@@ -371,7 +375,8 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor {
         }
 
         internal void AfterDeleteGood() {
-            for (int i = 0; i < pages.Count; i++) {
+            // Backwards, so that a deletion does not move the next page into the index just checked.
+            for (int i = pages.Count - 1; i >= 0; i--) {
                 // Empty pages other than page 1 are deleted.
                 if (!pages[i].GetType().Equals(typeof(Page1)) && pages[i].msList.Count == 0) {
                     this.DeletePage(pages[i].pageNr);
@@ -770,6 +775,7 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor {
             dForm.Owner = this;
             dForm.SimDownloadDocument += new FrmSimConnection.SimDownloadDocumentEventHandler(OnSimDownloadDocument);
             dForm.ShowDialog();
+            dForm.Dispose();
         }
 
         private void OnSimDownloadDocument(object sender, SimDownloadDocumentEventArgs e) {

@@ -245,15 +245,18 @@ namespace JalvaTor.Brivaria_certificate.Forms.WysiwygEditor
             int reported;
             if (box.TextLength == 0)
             {
-                // The row ignores an empty box; its first text is a change whatever its height.
+                // The row ignores an empty box but for ending a cut's skip; its first text is a
+                // change whatever its height.
                 contentHeights.Remove(box);
-                return;
             }
             if (!contentsResizedOn || !msList.Contains(ms) || (contentHeights.TryGetValue(box, out reported) && reported == height))
             {
                 return;
             }
-            contentHeights[box] = height;
+            if (box.TextLength > 0)
+            {
+                contentHeights[box] = height;
+            }
             ms.richTextBox_ContentsResized(box, new ContentsResizedEventArgs(new Rectangle(0, 0, box.Width, height)));
         }
 

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Globalization;
 using JalvaTor.Brivaria_certificate.Forms.reference;
 using JalvaTor.Brivaria_certificate.Forms.events;
+using JalvaTor.Brivaria_certificate.Forms.messages;
 using JalvaTor.Brivaria_certificate.models;
 using JalvaTor.Framework.util;
 using JalvaTor.Framework.util.enumeration;
@@ -202,6 +203,14 @@ namespace JalvaTor.Brivaria_certificate.Forms.certificate
 
         private void btnOk_Click(object sender, EventArgs e)
         {
+            // The mask leaves a place that was skipped blank, and such a number is refused before
+            // any criterion is written.
+            int blankNo;
+            if (tbBlankNo.Text.Trim().Length > 0 && !int.TryParse(tbBlankNo.Text.Trim(), out blankNo))
+            {
+                ErrorMessage.Show("message_error", "error_search_blankNo_notnumber");
+                return;
+            }
             InitSearch();
         }
 
@@ -362,6 +371,7 @@ namespace JalvaTor.Brivaria_certificate.Forms.certificate
             frm.ChooseModel += new FrmGoods.ChooseModelEventHandler(OnChooseGoods);
 
             frm.ShowDialog();
+            frm.Dispose();
         }
 
         private void OnChooseGoods(object sender, ChooseEventArgs<Goods> e)
@@ -421,6 +431,7 @@ namespace JalvaTor.Brivaria_certificate.Forms.certificate
             frm.ChooseModel += new FrmChooseFcod.ChooseModelEventHandler(OnChooseServiceMark);
 
             frm.ShowDialog();
+            frm.Dispose();
         }
 
         private void btnChooseSender_Click(object sender, EventArgs e)
@@ -429,6 +440,7 @@ namespace JalvaTor.Brivaria_certificate.Forms.certificate
             frm.ChooseModel += new FrmContragents.ChooseModelEventHandler(OnChooseSender);
 
             frm.ShowDialog();
+            frm.Dispose();
         }
 
         private void OnChooseSender(object sender, ChooseEventArgs<Contragent> e)

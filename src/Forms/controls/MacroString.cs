@@ -366,12 +366,14 @@ namespace JalvaTor.Brivaria_certificate.Forms.controls
             int free_space = owner.GetFreeSpaceForText((string)sender.Tag);
             if (free_space <= 0)
             {
+                skip = false;
                 return;
             }
 
             string transfer_font = MacroStringUtils.GetColumnNameMaximumHeightFont(this);
             if (string.IsNullOrEmpty(transfer_font))
             {
+                skip = false;
                 return;
             }
 
@@ -771,6 +773,8 @@ namespace JalvaTor.Brivaria_certificate.Forms.controls
             // shrinking never pulls text back.
             if (this.Height == e.NewRectangle.Height || string.IsNullOrEmpty(((RichTextBox)sender).Text))
             {
+                // A cut's skip ends here too.
+                skip = false;
                 return;
             }
 
@@ -890,6 +894,7 @@ namespace JalvaTor.Brivaria_certificate.Forms.controls
             FrmGoods goods = new FrmGoods(1) { Owner = owner };
             goods.ChooseModel += OnChooseGoods;
             goods.ShowDialog();
+            goods.Dispose();
         }
 
         private void OnChooseGoods(object sender, ChooseEventArgs<Goods> e)
@@ -907,6 +912,7 @@ namespace JalvaTor.Brivaria_certificate.Forms.controls
             FrmEcod ecods = new FrmEcod(1) { Owner = owner };
             ecods.ChooseModel += OnChoosePackage;
             ecods.ShowDialog();
+            ecods.Dispose();
         }
 
         private void OnChoosePackage(object sender, ChooseEventArgs<Ecod> e)
@@ -922,6 +928,7 @@ namespace JalvaTor.Brivaria_certificate.Forms.controls
             FrmChooseFcod fcods = new FrmChooseFcod(3) { Owner = owner };
             fcods.ChooseModel += OnChooseCriteria;
             fcods.ShowDialog();
+            fcods.Dispose();
         }
 
         private void OnChooseCriteria(object sender, ChooseEventArgs<Fcod> e)

@@ -149,18 +149,16 @@ namespace JalvaTor.Brivaria_certificate.Forms.controls
         public static string GetColumnNameMaximumHeightFont(MacroString ctrl)
         {
             string s = string.Empty;
-            int height = 0;
+            float height = 0;
             // найти текстовый контрол с наибольшим шрифтом
             foreach(Control c in ctrl.tlpMain.Controls)
             {
                 if (c.GetType().Equals(typeof(RichTextBox)) || c.GetType().Equals(typeof(TextBox)))
                 {
-                    // The float size is compared with the truncated int of the previous best.
-                    // After a 10.5 font, a 10.8 font still wins because 10.8 > 10. On equal sizes
-                    // the first control found is kept.
+                    // On equal sizes the first control found is kept.
                     if (c.Font.Size > height)
                     {
-                        height = (int)c.Font.Size;
+                        height = c.Font.Size;
                         s = (string)c.Tag;
                     }
                 }

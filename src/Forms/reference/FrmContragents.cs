@@ -181,6 +181,7 @@ namespace JalvaTor.Brivaria_certificate.Forms.reference
 			fc.Owner = this;
 			fc.UpdateList += this.OnUpdateList;
             fc.ShowDialog();
+            fc.Dispose();
 		}
 
         private void btnEdit_Click(object sender, EventArgs e)
@@ -205,6 +206,7 @@ namespace JalvaTor.Brivaria_certificate.Forms.reference
 			fc.Owner = this;
 			fc.UpdateList += this.OnUpdateList;
 			fc.ShowDialog();
+			fc.Dispose();
 		}
         
         private void btnDelete_Click(object sender, EventArgs e)
