@@ -54,8 +54,9 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Certificate lastYear = NewCert(arm, 4, CertificateStatus.issued);
             lastYear.Created = DateTime.Now.AddYears(-1);
             Raw(lastYear);
-            Assert.Equal(7, cm.GenerateNextReferenceNr(arm, 4, 10));
-            Assert.Equal(Ref(7), cm.GenerateReferenceNr(arm, "RU", 4, 10));
+            Assert.Equal(7, cm.GenerateNextReferenceNr(arm, 5, 10));
+            Assert.Equal(4, cm.GenerateNextReferenceNr(arm, 4, 10));
+            Assert.Equal(Ref(4), cm.GenerateReferenceNr(arm, "RU", 4, 10));
         }
 
         [Fact]
@@ -147,6 +148,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
 
             cm.DoCancel(Reload(cert), "Sidorov", arm);
             Assert.Equal((int)CertificateStatus.duplicatedForReject, Reload(cert).Status);
+            Assert.Equal(1u, Reload(cert).Sync);
             Assert.Contains("status=\"10\"", LastReceived());
 
             Certificate original = Save(2, CertificateStatus.issued);
@@ -156,6 +158,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             duplicate.DuplicateFor = Ref(2);
             cm.DoCorrupt(cm.createModel(duplicate), "Sidorov", arm);
             Assert.Equal((int)CertificateStatus.corrupt, Reload(duplicate).Status);
+            Assert.Equal(1u, Reload(duplicate).Sync);
             Assert.Null(Reload(duplicate).DuplicateFor);
             Assert.Null(Reload(original).HasDuplicate);
         }
@@ -188,6 +191,9 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             duplicate.Declaration = duplicate.Issued;
             cm.CreateDuplicateCertificate(duplicate, arm);
             Assert.Equal(Ref(2), Reload(original).HasDuplicate);
+            // Both were sent with the duplicate.
+            Assert.Equal(1u, Reload(original).Sync);
+            Assert.Equal(1u, Reload(duplicate).Sync);
             Assert.Equal(2, Reload(duplicate).Items.Count);
             Assert.Throws<AppException>(() => cm.GetDuplicateCertificate(original.Id));
         }
@@ -203,6 +209,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             replacement.BlankNo = 2;
             cm.CreateReplaceBy(replacement, arm);
             Assert.Equal(Ref(2), Reload(original).ReplacedBy);
+            Assert.Equal(1u, Reload(replacement).Sync);
             Assert.Contains("replacementFor=\"" + Ref(1) + "\"", LastReceived());
 
             // A live replacement blocks another; once it is deleted, the link is gone.

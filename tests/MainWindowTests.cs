@@ -246,6 +246,7 @@ namespace JalvaTor.Brivaria_certificate.Tests {
             Assert.Equal((int)CertificateStatus.duplicatedForReject, Reload(a).Status);
             Assert.Equal("Сидоров", Reload(a).IssueExpert);
             Assert.Equal((int)CertificateStatus.returned, Reload(returned).Status);
+            Assert.Equal(1u, Reload(returned).Sync);
             Assert.Equal(Ref(4), Reload(b).ReplacedBy);
             Assert.Equal((int)CertificateStatus.corrupt, Reload(c).Status);
 

@@ -162,6 +162,14 @@ namespace JalvaTor.Brivaria_certificate.Tests {
         }
 
         [Fact]
+        public void PackageTypeUpdateWithARowThatCannotBeSavedIsNotRecorded() {
+            Arm arm = ArmWithFileVersion("ecod");
+            Assert.ThrowsAny<AppException>(() => CodEManager.Instance.UpdateReference(arm, ReferenceFile("ecod", "2",
+                "<ecodList><row code=\"5\" title=\"мешок\" type=\"1\"/><row code=\"6\" title=\"" + new string('я', 256) + "\" type=\"2\"/></ecodList>")));
+            Assert.Equal(1, Version(arm, "ecod"));
+        }
+
+        [Fact]
         public void PackageTypeTitleExistsMatchesExactly() {
             CodEManager.Instance.InsertNewData(new List<Ecod> { new Ecod("ящик") });
             Assert.True(CodEManager.Instance.IsElementByTitleExists("ящик"));

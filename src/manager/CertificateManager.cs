@@ -103,9 +103,13 @@ namespace JalvaTor.Brivaria_certificate.manager {
                 SessionManager.CloseSession();
             }
             catch (AppException ex) {
+                SessionManager.RollbackTransaction();
+                SessionManager.CloseSession();
                 throw ex;
             }
             catch (Exception ex) {
+                SessionManager.RollbackTransaction();
+                SessionManager.CloseSession();
                 throw new AppException("system_error", ex);
             }
         }
@@ -218,17 +222,20 @@ namespace JalvaTor.Brivaria_certificate.manager {
             // returned.
             if (list == null || list.Count == 0) {
                 return refNrStart;
+            } else if (list[0] > refNrStart) {
+                // Numbers before the lowest used one are free too.
+                return refNrStart;
             } else if (list.Count == 1) {
                 // With one used number, the next one is returned unless it is already the range
-                // end. For example, [5] with end 10 gives 6, and [10] with end 10 throws.
+                // end. For example, [5] in 5 to 10 gives 6, and [5] in 5 to 5 throws.
                 if (list[0] == refNrEnd) {
                     throw new ReferenceNrGenerateException("error_thereIsNoFreeRefNr");
                 } else {
                     return list[0] + 1;
                 }
             } else {
-                // Returns the first number inside a hole. For example, 5, 6, 8 gives 7. With no
-                // hole, the number after the highest is used, if it still fits in the range.
+                // Returns the first number inside a hole. For example, 5, 6, 8 in 5 to 10 gives 7.
+                // With no hole, the number after the highest is used, if it still fits in the range.
                 for (int i = 0; i < list.Count - 1; i++) {
                     if (list[i + 1] - list[i] > 1) {
                         return list[i] + 1;
@@ -303,7 +310,7 @@ namespace JalvaTor.Brivaria_certificate.manager {
             sman.DoSyncCertificate(new List<Certificate>() { certificate });
 
             certificate.Sync = 1;
-            return updateModelWithoutValidate(certificate);
+            return this.UpdateSyncCertificate(certificate);
         }
 
         /// <summary>
@@ -324,7 +331,7 @@ namespace JalvaTor.Brivaria_certificate.manager {
             SynchronizationManager syncManager = new SynchronizationManager(arm);
             syncManager.DoSyncCertificate(new List<Certificate>() { certificate });
             certificate.Sync = 1;
-            return updateModelWithoutValidate(certificate);
+            return this.UpdateSyncCertificate(certificate);
 
         }
 
@@ -449,7 +456,7 @@ namespace JalvaTor.Brivaria_certificate.manager {
             sman.DoSyncCertificate(new List<Certificate>() { certificate, origCertificate });
             certificate.Sync = 1;
 
-            return updateModelWithoutValidate(certificate);
+            return this.UpdateSyncCertificate(certificate);
         }
 
         /// <summary>
@@ -471,7 +478,7 @@ namespace JalvaTor.Brivaria_certificate.manager {
             certificate.Sync = 1;
             origCertificate.Sync = 1;
             certificate = this.CreateSyncCertificate(certificate);
-            updateModelWithoutValidate(origCertificate);
+            this.UpdateSyncCertificate(origCertificate);
             return certificate;
         }
 
@@ -488,7 +495,7 @@ namespace JalvaTor.Brivaria_certificate.manager {
                 }
             }
             model.Created = DateTime.Now;
-            model.Sync = 0;
+            model.Sync = 1;
             return base.createModel(model);
         }
 
@@ -920,8 +927,8 @@ namespace JalvaTor.Brivaria_certificate.manager {
         }
 
         /// <summary>
-        /// Every update through this path marks the certificate as unsynced, including updates made
-        /// by UpdateSyncCertificate and the Do* methods.
+        /// Every update through this path marks the certificate as unsynced. UpdateSyncCertificate,
+        /// which saves what has just been sent, goes past it.
         /// </summary>
         public override Certificate updateModelWithoutValidate(Certificate model) {
             model.Sync = 0;

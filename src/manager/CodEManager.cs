@@ -95,10 +95,11 @@ namespace JalvaTor.Brivaria_certificate.manager
                 ClearReference();
                 foreach (Ecod ecod in ecodList) {
                     try {
-                        // Rows that fail to save are skipped one by one, and the file version is
-                        // still recorded afterwards.
+                        // A row that fails to save ends the update before the file version is
+                        // recorded, so the next synchronization applies the file again.
                         createModel(ecod);
                     } catch (Exception) {
+                        throw;
                     }
                 }
                 SaveReferenceFileVersion(arm, e.FileVersion);

@@ -114,12 +114,13 @@ namespace JalvaTor.Brivaria_certificate.manager
                 {
                     try
                     {
-                        // A row that fails to save is skipped silently, and the version below is
-                        // still recorded.
+                        // A row that fails to save ends the update before the version below is
+                        // recorded, so the next synchronization applies the file again.
                         createModel(file);
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
                 }
                 // The version is stored only after the clear and the insert loop, so a parse or
